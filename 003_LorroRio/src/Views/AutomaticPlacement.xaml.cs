@@ -1,0 +1,18 @@
+namespace LorroRio.Views
+{
+    using System.Windows;
+
+    /// <summary>
+    ///     Логика взаимодействия для AutomaticPlacement.xaml
+    /// </summary>
+    public partial class AutomaticPlacement : Window
+    {
+        public AutomaticPlacement(object context)
+        {
+            this.InitializeComponent();
+            // Set after InitializeComponent; all bindings in the window resolve against this
+            // object.
+            this.DataContext = context;
+        }
+    }
+}
