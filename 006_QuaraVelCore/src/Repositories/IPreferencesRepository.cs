@@ -1,0 +1,7 @@
+namespace QuaraVel.Core.Repositories
+{
+    public interface IPreferencesRepository
+    {
+        Preferences GetPreferences();
+    }
+}
