@@ -1,5 +1,5 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -663,9 +663,8 @@ namespace Mech
             var gamma2 = γ_nг(variant);
             bool allIsCorrect = true; ///отслеживает выполняются ли условия
             string solveIfOperator = string.Empty; ///добавляется в pdf таблицу чтобы пользователь понимал какое условие решающее
-            // Spans grow by step until the first one that breaks a rule. result is then increased
-            // once more after the failure, so the value returned is the first failing span and not
-            // the last one that passes.
+            // Spans grow by step until the first one that breaks a rule. result takes only the
+            // spans that pass, so the value returned is the last one that passes.
             while (allIsCorrect) ///пока всё условия выполняются, либо до тех пор пока не появится решающий фактор
             {
                 double currentSpan = result + step;
@@ -725,7 +724,7 @@ namespace Mech
                         }
                     }
                 }
-                result += step;
+                result += allIsCorrect ? step : 0;
             }
 
             if (writeToPDF)

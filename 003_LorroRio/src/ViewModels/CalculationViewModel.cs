@@ -1102,9 +1102,9 @@ namespace LorroRio.ViewModels
             foreach (string element in words)
             {
                 double temp;
-                // Only a decimal point is allowed: no sign, thousands separator or comma. "-5" and
-                // "4,5" are skipped silently instead of failing.
-                if (double.TryParse(element.Trim(), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out temp))
+                // A decimal point or comma is allowed (the Russian UI types a comma), but no sign or
+                // thousands separator: "-5" is skipped silently instead of failing.
+                if (double.TryParse(element.Trim().Replace(',', '.'), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out temp))
                 {
                     list.Add(temp);
                 }
@@ -1119,12 +1119,11 @@ namespace LorroRio.ViewModels
         /// </summary>
         private static List<double> GetSpansFromRange(double spanMin, double spanStep, double spanMax)
         {
-            // Convert.ToInt32 rounds to the nearest integer (ties to even), so an uneven range can
-            // add a step past spanMax. For example, 20..71 by 2 gives 25.5, which becomes 26
-            // steps, and the last value is 20 + 2 * 26 = 72. A zero step makes the division
-            // infinite or NaN and Convert throws. If spanMax < spanMin, count is 0 or less and the
-            // list is empty.
-            int count = Convert.ToInt32((spanMax - spanMin) / spanStep) + 1;
+            // Only whole steps are counted, so the range never runs past spanMax: 20..71 by 2 ends
+            // at 70. The small tolerance keeps a whole step that floating-point division leaves
+            // just under an integer. If spanMax < spanMin, count is 0 or less and the list is
+            // empty.
+            int count = (int)Math.Floor((spanMax - spanMin) / spanStep + 1e-9) + 1;
             List<double> list = new List<double>();
             for (int i = 0; i < count; i++)
             {
