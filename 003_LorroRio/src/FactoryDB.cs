@@ -551,7 +551,7 @@ namespace LorroRio
 
             // The root node is labelled with the local database version when running from local
             // files, and with the server name otherwise.
-            if (DbContext.Mode == QuaraVelDbContextMode.LocalFiles)
+            if (DbContext.Mode == QuaraVelDbContextMode.Local)
             {
                 user_folder = new MainDB
                                   {
