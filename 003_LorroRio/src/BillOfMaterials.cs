@@ -154,8 +154,8 @@ namespace LorroRio
 
         /// <summary>
         /// Multilevel numbering: sections get "1", "2". Their direct parts get "1.1", "1.2".
-        /// Subsections get "1.1", "1.2" in the same series as the parts, and their parts get
-        /// "1.1.1". Sections are taken by Order and parts by ID_element.
+        /// Subsections continue the same series after the parts ("1.3", "1.4" after two parts),
+        /// and their parts get "1.3.1". Sections are taken by Order and parts by ID_element.
         /// </summary>
         public void Numerate(int header1Num)
         {
@@ -172,7 +172,7 @@ namespace LorroRio
                     part2Numbering = part2Numbering + 1;
                 }
 
-                int header2Num = 1;
+                int header2Num = part2Numbering;
                 foreach (var header2 in header1.Headers.OrderBy(n => n.Order))
                 {
                     header2.Number = String.Format("{0}.{1}", header1Num, header2Num);
