@@ -1,0 +1,16 @@
+namespace LorroRio.Views
+{
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Логика взаимодействия для TrenchPropertiesControl.xaml
+    /// </summary>
+    public partial class TrenchPropertiesControl : UserControl
+    {
+        public TrenchPropertiesControl(object viewModel)
+        {
+            this.InitializeComponent();
+            this.DataContext = viewModel;
+        }
+    }
+}
