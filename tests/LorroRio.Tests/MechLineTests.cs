@@ -1,18 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Linq;
 using LorroRio;
+using LorroRio.ViewModels;
 using Mech;
 using PdfSharpCore.Pdf.IO;
-using QuaraVel.Core.Repositories;
 using Xunit;
 
 /// <summary>
-/// The default line of CalculationViewModel(name), built from the seeded catalogue the way Start builds it.
-/// FactoryDB.CreateConductor and CreateBranch take a ConductorMechViewModel, which does not load under Mono
-/// (its colorCircle field is a WPF Color), so the wires are built here from the same rows and columns.
+/// The default line of CalculationViewModel(name), calculated from the seeded catalogue the way Start does it,
+/// with the three optional tables ticked and the report written where the save dialog would put it.
 /// </summary>
 [Collection("LorroRio statics")]
 public class MechLineTests : IDisposable
@@ -24,45 +22,28 @@ public class MechLineTests : IDisposable
         start.Dispose();
     }
 
-    private static DataRow Row(string name)
-    {
-        return FactoryDB.DbContext.Context.conductors.Rows.Find(name);
-    }
-
-    private static double Weight(string name)
-    {
-        return FactoryDB.DbContext.Context.elements.Rows.Find(name).Field<double>("weight");
-    }
-
     [Fact]
     public void DefaultLine_FromSeededCatalogue_WritesSpansIntoOnePdf()
     {
         new Commands(start.cad, start.resources);
-        var climat = new LineEnvironment(2, 2, 0, -40, 40, 1, 1, LineEnvironment.TypeOfTerrain.Populated, LineEnvironment.TypeOfTerrainByWind.B);
+        var vm = new CalculationViewModel("Расчет");
+        LineEnvironment climat = vm.Climat;
         var climatWP = (LineEnvironment)climat.Clone();
         climatWP.φ = Math.PI;
-        IntermediatePole pole = FactoryDB.CreateIntermediatePole("СВ95-3", FactoryDB.GetAvailableDepths("СВ95-3").First());
-        // Tн, H, X of the ConductorMechViewModel defaults (main 7000 N, 7 m, 0.1 m; branch 800 N, 6 m, 25 m span), 400 V for OHLwire.
-        DataRow r70 = Row("СИП-4 4х70"), r25 = Row("СИП-4 4х25");
-        var conductor = new Conductor("СИП-4 4х70", r70.Field<double>("diameter"), Weight("СИП-4 4х70"), r70.Field<double>("cross_section"),
-            r70.Field<double>("elastic_module"), r70.Field<double>("alpha"), r70.Field<double>("Tmax"), r70.Field<double>("Tmax_annual"),
-            r70.Field<double>("Tmax_annual"), 7000, 7, 400,
-            FactoryDB.LocalizedDataRowRepository.GetLocalizedValue(r70, "clearance_pop", LocalizationType.Location),
-            FactoryDB.LocalizedDataRowRepository.GetLocalizedValue(r70, "clearance_unpop", LocalizationType.Location), 0.1);
-        Assert.True(conductor.H > conductor.GetClearance(climat.typeOfTerrain));
-        var branch = new Branch("СИП-4 4х25", r25.Field<double>("diameter"), Weight("СИП-4 4х25"), r25.Field<double>("cross_section"),
-            r25.Field<double>("elastic_module"), r25.Field<double>("alpha"), r25.Field<double>("Tmax"), r25.Field<double>("Tmax_annual"),
-            r25.Field<double>("Tmax_annual"), 800, 6, 25);
-        var variant = new Variant(new List<Feeder> { new Feeder(new List<Conductor> { conductor }, "1") }, new List<Branch> { branch, branch },
-            new[] { new Fitting("SO99+SOT29.10", 1.535, 7.0, 0.0) });
-        string file = Path.Combine(start.resources, "Расчет.pdf");
+        IntermediatePole pole = FactoryDB.CreateIntermediatePole(vm.SelectedPole, vm.SelectedDepth);
+        var feeders = vm.SavedConductors.OrderBy(n => n.FeederNumber).GroupBy(n => n.FeederNumber)
+            .Select(g => new Feeder(g.Select(n => FactoryDB.CreateConductor(n, climat)).ToList(), g.Key.ToString())).ToList();
+        Assert.All(feeders.SelectMany(f => f.Conductors), c => Assert.True(c.H > c.GetClearance(climat.typeOfTerrain)));
+        var variant = new Variant(feeders, vm.Branches.Select(FactoryDB.CreateBranch).ToList(), vm.Fittings);
+        var spans = Enumerable.Range(0, 26).Select(i => vm.Opts_StartSpan + vm.Opts_Step * i).ToList(); // 20..70 by 2
+        string file = Path.Combine(start.resources, vm.Name + ".pdf");
 
         var pdf = new OutPDF();
         pdf.WriteHeader("Исходные данные", 1);
         climat.WriteToPDF(pdf);
         pole.WriteToPDF(pdf);
         Engine.WriteTableOfWires(variant, climat, pdf);
-        Engine.CalculateSagsTable(variant, climat, Enumerable.Range(0, 26).Select(i => 20.0 + 2 * i).ToList(), false, true, pdf);
+        Engine.CalculateSagsTable(variant, climat, spans, vm.Opts_UseAverageSpan, vm.Opts_WriteSags, pdf);
         double clearanceSpan = Engine.ComputeClearanceSpan(climat, variant, pdf, true);
         double windSpan = Engine.ComputeWindSpan(climat, climatWP, variant, pole, pdf, true);
         Engine.CalculateSpansTable(new List<Variant> { variant }, pole, climat, pdf);
