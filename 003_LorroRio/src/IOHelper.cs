@@ -48,6 +48,8 @@ namespace LorroRio
                 {
                     stream.Write(data, 0, data.Length);
                 }
+                // The response is closed so that the connection goes back to the pool.
+                request.GetResponse().Close();
             }
             catch
             {
