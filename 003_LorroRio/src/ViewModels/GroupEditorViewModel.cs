@@ -557,8 +557,8 @@ namespace LorroRio.ViewModels
             dataTable.Columns.Add(dataTotalColumn);
             // After total is appended, unit and weight are moved behind it, so the table ends with
             // total, unit, weight; the "Count - 3" loops rely on this.
-            dataProductionUnit.SetOrdinal(dataTable.Columns.Count - 2);
             dataWeight.SetOrdinal(dataTable.Columns.Count - 1);
+            dataProductionUnit.SetOrdinal(dataTable.Columns.Count - 2);
 
             CalculateTotalColumn(ref dataTable);
 
