@@ -1,7 +1,7 @@
 #!/bin/bash
 # Starts stubs/ServiceStub (stand-in for http://service.example, see its Program.cs) on port 80.
 # Run as root. Serves $SERVICE_STUB_DIR/download under /images/download/, writes $SERVICE_STUB_DIR/data.
-# Stop: kill "$(cat $SERVICE_STUB_DIR/stub.pid)"
+# Stop: kill "$(cat $SERVICE_STUB_DIR/stub.pid)" (before running the tests: they start their own on port 80).
 set -e
 cd "$(dirname "$0")/.."
 DIR=${SERVICE_STUB_DIR:-/tmp/service-stub}
