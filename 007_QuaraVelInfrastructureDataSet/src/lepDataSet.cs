@@ -563,6 +563,8 @@ namespace QuaraVel.Infrastructure.DataSet.Generated
             {
                 this.columnsupplier_id = new DataColumn("supplier_id", typeof(string), null, MappingType.Element);
                 base.Columns.Add(this.columnsupplier_id);
+                // Supplier names of the location RU (FactoryDB reads the column named after the location).
+                base.Columns.Add(new DataColumn("RU", typeof(string), null, MappingType.Element));
                 this.Constraints.Add(new UniqueConstraint("Constraint1", new DataColumn[] { this.columnsupplier_id }, true));
             }
         }

@@ -51,6 +51,7 @@ public class StartTests : IDisposable
         Assert.Equal(QuaraVelDbContextMode.Local, DAL.DbContext.Mode);
         Assert.Same(DAL.DbContext, FactoryDB.DbContext);
         Assert.True(DAL.StructureIsContainedInDatabase("К1"));
+        Assert.Contains("Севкабель", FactoryDB.GetSuppliers()); // the location's supplier names survive the local zip
         Assert.Same(cad, IOHelper.CadFacade);
         Assert.Same(FactoryDB.PreferencesRepository, ExportToODF.PreferencesRepository);
         Assert.Equal(resources, IOHelper.ResourcesFolder);
