@@ -70,15 +70,27 @@ namespace LorroRio
             };
         }
 
-        /// <summary>Конструкции из выбранных объектов чертежа (у проводников и траншей читателя данных нет).</summary>
+        /// <summary>Конструкции, проводники и траншеи из выбранных объектов чертежа, с их дескрипторами.</summary>
+        private static List<BaseObjectDrawingViewModel> DrawingObjects(Dictionary<string, XElement> selection)
+        {
+            var drawingObjects = new List<BaseObjectDrawingViewModel>();
+            foreach (var n in selection)
+            {
+                BaseObjectDrawingViewModel item = n.Value.Name == "Element" ? FactoryDB.CreateStructureDrawingViewModel(n.Value)
+                    : n.Value.Name == "Conductor" ? (BaseObjectDrawingViewModel)FactoryDB.CreateConductorDrawingViewModel(n.Value)
+                    : n.Value.Name == "Trench" ? FactoryDB.CreateTrenchDrawingViewModel(n.Value) : null;
+                if (item == null)
+                    continue;
+                item.Handle = n.Key;
+                drawingObjects.Add(item);
+            }
+            return drawingObjects;
+        }
+
+        /// <summary>Конструкции из выбранных объектов чертежа.</summary>
         private static List<StructureDrawingViewModel> Structures(Dictionary<string, XElement> selection)
         {
-            return selection.Where(n => n.Value.Name == "Element").Select(n =>
-            {
-                var structure = FactoryDB.CreateStructureDrawingViewModel(n.Value);
-                structure.Handle = n.Key;
-                return structure;
-            }).ToList();
+            return DrawingObjects(selection).OfType<StructureDrawingViewModel>().ToList();
         }
 
         private void SaveToDwg(BaseObjectDrawingViewModel drawingObject)
@@ -155,18 +167,21 @@ namespace LorroRio
             }
         }
 
+        /// <summary>Свойства выбранных конструкций, проводников и траншей; изменения сохраняются в чертёж.</summary>
         public void StructureProperties(Dictionary<string, XElement> selection)
         {
-            foreach (var structure in Structures(selection))
+            foreach (var item in DrawingObjects(selection))
             {
-                structure.Changed += (s, e) => cadFacade.SaveDwgObjectToDwg((BaseObjectDrawingViewModel)s, e);
-                new System.Windows.Window { Title = structure.Name, Width = 400, Height = 600, Content = new StructurePropertiesControl(structure) }.ShowDialog();
+                item.Changed += (s, e) => cadFacade.SaveDwgObjectToDwg((BaseObjectDrawingViewModel)s, e);
+                object palette = item is StructureDrawingViewModel ? new StructurePropertiesControl(item)
+                    : item is ConductorDrawingViewModel ? (object)new ConductorPropertiesControl(item) : new TrenchPropertiesControl(item);
+                new System.Windows.Window { Title = item.Name, Width = 400, Height = 600, Content = palette }.ShowDialog();
             }
         }
 
         public void Specification(Dictionary<string, XElement> selection)
         {
-            var bom = new BillOfMaterials(Structures(selection).Cast<BaseObjectDrawingViewModel>().ToList(), true);
+            var bom = new BillOfMaterials(DrawingObjects(selection), true);
             using (var form = new Form2_Specification(bom, cadFacade))
                 form.ShowDialog();
         }

@@ -479,6 +479,39 @@ namespace LorroRio
         }
 
         /// <summary>
+        /// Создание ViewModel проводника из XML кода, сохранённого в объекте чертежа (ConductorDrawingViewModel.ToXElement).
+        /// Длина в чертеже в XML не сохраняется.
+        /// </summary>
+        /// <param name="xData">XML код.</param>
+        /// <returns>ViewModel проводника.</returns>
+        /// <exception cref="ArgumentNullException">Исключение, возникающее, если параметр xData равен null.</exception>
+        public static ConductorDrawingViewModel CreateConductorDrawingViewModel(XElement xData)
+        {
+            if (xData == null)
+                throw new ArgumentNullException("xData");
+
+            var culture = CultureInfo.GetCultureInfo("en-US");
+            var item = new ConductorDrawingViewModel(PreferencesRepository, CadFacade)
+            {
+                Name = xData.Element("Name").Value,
+                ObjectType = CreateTypeOfObject(xData.Element("ObjectType").Value),
+                Number = xData.Element("Number").Value,
+                Length_redef = Convert.ToDouble(xData.Element("Length_redef").Value, culture),
+                UseRedefLength = Convert.ToBoolean(xData.Element("UseRedefLength").Value),
+                AdditionalPercent = Convert.ToDouble(xData.Element("AdditionalPercent").Value, culture),
+                Multiplier = Convert.ToInt32(xData.Element("Multiplier").Value, culture),
+                AdditionalLength1 = Convert.ToDouble(xData.Element("AdditionalLength1").Value, culture),
+                AdditionalLength2 = Convert.ToDouble(xData.Element("AdditionalLength2").Value, culture),
+                Start = xData.Element("Start").Value,
+                End = xData.Element("End").Value
+            };
+            item.Parts = CreateParts(xData.Element("Parts"), item);
+            item.Parts_1m = CreateParts(xData.Element("Parts_1m"), item);
+
+            return item;
+        }
+
+        /// <summary>
         /// Создание ViewModel траншеи на основе информации из базы данных по её ID.
         /// </summary>
         /// <param name="id">ID траншеи.</param>
@@ -536,6 +569,66 @@ namespace LorroRio
             }
 
             return item;
+        }
+
+        /// <summary>
+        /// Создание ViewModel траншеи из XML кода, сохранённого в объекте чертежа (TrenchDrawingViewModel.ToXElement).
+        /// Длина в чертеже в XML не сохраняется.
+        /// </summary>
+        /// <param name="xData">XML код.</param>
+        /// <returns>ViewModel траншеи.</returns>
+        /// <exception cref="ArgumentNullException">Исключение, возникающее, если параметр xData равен null.</exception>
+        public static TrenchDrawingViewModel CreateTrenchDrawingViewModel(XElement xData)
+        {
+            if (xData == null)
+                throw new ArgumentNullException("xData");
+
+            var culture = CultureInfo.GetCultureInfo("en-US");
+            var item = new TrenchDrawingViewModel(ResourcesFolder)
+                           {
+                               ObjectType = CreateTypeOfObject(xData.Element("ObjectType").Value),
+                               Number = xData.Element("Number").Value,
+                               Length_redef = Convert.ToDouble(xData.Element("Length_redef").Value, culture),
+                               UseRedefLength = Convert.ToBoolean(xData.Element("UseRedefLength").Value),
+                               TiltAngle = Convert.ToInt32(xData.Element("TiltAngle").Value, culture)
+                           };
+
+            // Пока траншея нестандартная, выбор стандартной только запоминается, а размеры пишутся в поля.
+            // Затем IsStandard = true берёт размеры стандартной траншеи из БД; имя восстанавливается последним,
+            // так как сеттеры размеров и IsStandard его перезаписывают.
+            bool isStandard = Convert.ToBoolean(xData.Element("IsStandard").Value);
+            item.SelectedStandardTrench = isStandard ? xData.Element("Name").Value : TrenchDrawingViewModel.AvaliableStandardTrenches.First();
+            item.Width = Convert.ToDouble(xData.Element("Width").Value, culture);
+            item.Depth = Convert.ToDouble(xData.Element("Depth").Value, culture);
+            item.SandLlayer = Convert.ToDouble(xData.Element("SandLlayer").Value, culture);
+            item.IsStandard = isStandard;
+            item.Name = xData.Element("Name").Value;
+
+            item.Parts = CreateParts(xData.Element("Parts"), item);
+            item.Parts_1m = CreateParts(xData.Element("Parts_1m"), item);
+
+            return item;
+        }
+
+        /// <summary>
+        /// Создание коллекции деталей линейного объекта из XML кода (элементы Part) с подпиской объекта на их изменения.
+        /// </summary>
+        /// <param name="xParts">XML код деталей.</param>
+        /// <param name="item">ViewModel объекта.</param>
+        /// <returns>Коллекция деталей.</returns>
+        private static ObservableCollection<Part> CreateParts(XElement xParts, BaseObjectDrawingViewModel item)
+        {
+            var parts = new ObservableCollection<Part>();
+            foreach (var xelement in xParts.Elements("Part"))
+            {
+                var part = CreatePart(xelement.Attribute("name").Value,
+                                      Convert.ToDouble(xelement.Attribute("quantity").Value, CultureInfo.GetCultureInfo("en-US")),
+                                      Convert.ToBoolean(xelement.Attribute("sendInSpecification").Value),
+                                      xelement.Attribute("comment").Value);
+                part.PropertyChanged += item.ItemPropertyChanged;
+                parts.Add(part);
+            }
+            return parts;
         }
 
         /// <summary>

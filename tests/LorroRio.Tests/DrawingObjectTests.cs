@@ -177,4 +177,53 @@ public class DrawingObjectTests : IDisposable
         Assert.Equal("Not found!", trench.Name);
         Assert.False(trench.IsStandard);
     }
+
+    private static List<BaseObjectDrawingViewModel> DrawingObjects(Dictionary<string, XElement> selection)
+    {
+        return (List<BaseObjectDrawingViewModel>)typeof(Commands).GetMethod("DrawingObjects", BindingFlags.NonPublic | BindingFlags.Static)
+            .Invoke(null, new object[] { selection });
+    }
+
+    /// <summary>A conductor and two trenches read from the drawing as StructureProperties reads them, edited in the palette, saved and read back.</summary>
+    [Fact]
+    public void ConductorAndTrench_FromDrawing_EditedSaved_ReadBackWhole()
+    {
+        new Commands(start.cad, start.resources);
+        start.cad.InsertConductorToDrawing("СИП-4 4х70");
+        start.cad.InsertTrenchToDrawing("ТК-10-1");
+        start.cad.InsertTrenchToDrawing("ТК-10-1");
+        var objects = start.cad.GetObjects();
+        List<BaseObjectDrawingViewModel> read = DrawingObjects(objects);
+        var conductor = (ConductorDrawingViewModel)read[0];
+        var standard = (TrenchDrawingViewModel)read[1];
+        var custom = (TrenchDrawingViewModel)read[2];
+        Assert.Equal("Т-2", standard.SelectedStandardTrench);
+        foreach (var item in read)
+        {
+            Assert.Equal(objects[item.Handle].ToString(), item.ToXElement().ToString()); // the inserted objects read back whole
+            item.PropertyChanged += delegate { }; // the palette's bindings
+            item.Changed += (s, e) => start.cad.SaveDwgObjectToDwg((BaseObjectDrawingViewModel)s, e);
+        }
+
+        conductor.Parts_1m.Add(FactoryDB.CreatePart("F207", 0.5, false, "скоба"));
+        conductor.Length_redef = 12.5;
+        conductor.UseRedefLength = true;
+        conductor.Multiplier = 2;
+        conductor.AdditionalPercent = 2.5;
+        conductor.End = "Оп. 5";
+        standard.TiltAngle = 45;
+        standard.Parts_1m[0].Quantity = 9; // a restored part still saves its edits
+        custom.IsNotStandard = true;
+        custom.Width = 1.2;
+        custom.SandLlayer = 0.25;
+
+        var saved = start.cad.GetObjects();
+        List<BaseObjectDrawingViewModel> back = DrawingObjects(saved);
+        for (int i = 0; i < read.Count; i++)
+        {
+            string xml = read[i].ToXElement().ToString();
+            Assert.Equal(xml, saved[read[i].Handle].ToString());
+            Assert.Equal(xml, back[i].ToXElement().ToString());
+        }
+    }
 }
