@@ -70,7 +70,8 @@ namespace LorroRio
             };
         }
 
-        /// <summary>Конструкции, проводники и траншеи из выбранных объектов чертежа, с их дескрипторами.</summary>
+        /// <summary>Конструкции, проводники и траншеи из выбранных объектов чертежа, с их дескрипторами;
+        /// у линейных объектов среда передаёт длину в чертеже атрибутом "length".</summary>
         private static List<BaseObjectDrawingViewModel> DrawingObjects(Dictionary<string, XElement> selection)
         {
             var drawingObjects = new List<BaseObjectDrawingViewModel>();
@@ -81,6 +82,8 @@ namespace LorroRio
                     : n.Value.Name == "Trench" ? FactoryDB.CreateTrenchDrawingViewModel(n.Value) : null;
                 if (item == null)
                     continue;
+                if (item is LinearObjectDrawingViewModel linear)
+                    linear.Length_dwg = (double?)n.Value.Attribute("length") ?? 0;
                 item.Handle = n.Key;
                 drawingObjects.Add(item);
             }

@@ -1,7 +1,8 @@
 // Stand-in for AutoCAD behind LorroRio.ICadFacade: the drawing is one XML file, saved after each
 // change:
 //   <drawing luprec="2"><polyline>x,y x,y ...</polyline>
-//     <block handle="1A" name="pole_P" x="0" y="0"><Element .../></block>   (handle, block name, object data)
+//     <block handle="1A" name="pole_P" x="0" y="0"><Element .../></block>   (handle, block name, object data;
+//      a conductor's or trench's block also keeps length="...", the length of the polyline it was inserted along)
 //     <text>...</text> <table name="..."><row><cell>...</cell></row></table></drawing>
 using System;
 using System.Collections.Generic;
@@ -26,10 +27,15 @@ namespace CadHost
             drawing = XElement.Load(file);
         }
 
-        /// <summary>Object data of every block, by handle: what AutoCAD hands over as the selection.</summary>
+        /// <summary>Object data of every block, by handle: what AutoCAD hands over as the selection. A conductor or trench
+        /// hands over the drawn length of the polyline it was inserted along as the attribute "length", as AutoCAD measures it.</summary>
         public Dictionary<string, XElement> GetObjects()
         {
-            return drawing.Elements("block").Where(n => n.HasElements).ToDictionary(n => (string)n.Attribute("handle"), n => n.Elements().First());
+            return drawing.Elements("block").Where(n => n.HasElements).ToDictionary(n => (string)n.Attribute("handle"), n =>
+            {
+                XElement data = n.Elements().First();
+                return n.Attribute("length") == null ? data : new XElement(data.Name, data.Attributes(), n.Attribute("length"), data.Nodes());
+            });
         }
 
         private void Save()
@@ -73,9 +79,9 @@ namespace CadHost
         private static IEnumerable<XElement> Rows(Section section)
         {
             yield return Row(section.Number, section.Name);
-            foreach (var part in section.Parts)
+            foreach (var part in section.Parts.OrderBy(n => n.Key.ID_element))
                 yield return Row(part.Value, part.Key.LongName, part.Key.ID_element, part.Key.Code, part.Key.Supplier, part.Key.Unit, part.Key.QuantityToString, part.Key.WeightToString, part.Key.Comment);
-            foreach (var row in section.Headers.SelectMany(Rows))
+            foreach (var row in section.Headers.OrderBy(n => n.Order).SelectMany(Rows))
                 yield return row;
         }
 
@@ -121,12 +127,12 @@ namespace CadHost
 
         public void DrawBOMFor1SelectedPole(BillOfMaterials bom)
         {
-            AddTable("BOM", bom.Headers.SelectMany(Rows));
+            AddTable("BOM", bom.Headers.OrderBy(n => n.Order).SelectMany(Rows));
         }
 
         public void DrawSpecification(BillOfMaterials bom)
         {
-            AddTable("Specification", bom.Headers.SelectMany(Rows));
+            AddTable("Specification", bom.Headers.OrderBy(n => n.Order).SelectMany(Rows));
         }
 
         public string GetActiveDrawingDirectory()
@@ -142,7 +148,8 @@ namespace CadHost
                 sender.Handle = NewHandle();
                 var structure = sender as StructureDrawingViewModel;
                 block = new XElement("block", new XAttribute("handle", sender.Handle), new XAttribute("name", structure?.BlockName ?? sender.Name),
-                                     new XAttribute("x", structure?.X ?? 0), new XAttribute("y", structure?.Y ?? 0));
+                                     new XAttribute("x", structure?.X ?? 0), new XAttribute("y", structure?.Y ?? 0),
+                                     sender is LinearObjectDrawingViewModel linear ? new XAttribute("length", linear.Length_dwg) : null);
                 drawing.Add(block);
             }
             block.ReplaceNodes(sender.ToXElement());

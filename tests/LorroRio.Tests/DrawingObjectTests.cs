@@ -184,6 +184,12 @@ public class DrawingObjectTests : IDisposable
             .Invoke(null, new object[] { selection });
     }
 
+    /// <summary>The object data stored on a block of the drawing.</summary>
+    private XElement ObjectData(string handle)
+    {
+        return Drawing(start).Elements("block").Single(b => (string)b.Attribute("handle") == handle).Elements().Single();
+    }
+
     /// <summary>A conductor and two trenches read from the drawing as StructureProperties reads them, edited in the palette, saved and read back.</summary>
     [Fact]
     public void ConductorAndTrench_FromDrawing_EditedSaved_ReadBackWhole()
@@ -192,15 +198,14 @@ public class DrawingObjectTests : IDisposable
         start.cad.InsertConductorToDrawing("СИП-4 4х70");
         start.cad.InsertTrenchToDrawing("ТК-10-1");
         start.cad.InsertTrenchToDrawing("ТК-10-1");
-        var objects = start.cad.GetObjects();
-        List<BaseObjectDrawingViewModel> read = DrawingObjects(objects);
+        List<BaseObjectDrawingViewModel> read = DrawingObjects(start.cad.GetObjects());
         var conductor = (ConductorDrawingViewModel)read[0];
         var standard = (TrenchDrawingViewModel)read[1];
         var custom = (TrenchDrawingViewModel)read[2];
         Assert.Equal("Т-2", standard.SelectedStandardTrench);
         foreach (var item in read)
         {
-            Assert.Equal(objects[item.Handle].ToString(), item.ToXElement().ToString()); // the inserted objects read back whole
+            Assert.Equal(ObjectData(item.Handle).ToString(), item.ToXElement().ToString()); // the inserted objects read back whole
             item.PropertyChanged += delegate { }; // the palette's bindings
             item.Changed += (s, e) => start.cad.SaveDwgObjectToDwg((BaseObjectDrawingViewModel)s, e);
         }
@@ -217,12 +222,11 @@ public class DrawingObjectTests : IDisposable
         custom.Width = 1.2;
         custom.SandLlayer = 0.25;
 
-        var saved = start.cad.GetObjects();
-        List<BaseObjectDrawingViewModel> back = DrawingObjects(saved);
+        List<BaseObjectDrawingViewModel> back = DrawingObjects(start.cad.GetObjects());
         for (int i = 0; i < read.Count; i++)
         {
             string xml = read[i].ToXElement().ToString();
-            Assert.Equal(xml, saved[read[i].Handle].ToString());
+            Assert.Equal(xml, ObjectData(read[i].Handle).ToString());
             Assert.Equal(xml, back[i].ToXElement().ToString());
         }
     }

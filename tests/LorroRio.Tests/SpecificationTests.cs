@@ -39,7 +39,7 @@ public class SpecificationTests : IDisposable
     /// <summary>Two anchor poles with differently commented tape and an earthing with the user part "Хомут" (no price list has it).</summary>
     private CadHost.CadFacade Start(bool writeComments = true, bool empty = false)
     {
-        new XElement("drawing", empty ? null : new[] { Block("1A", "К1", "anchor", "СВ95-3:2:", "F207:3:у опоры"),
+        new XElement("drawing", new XAttribute("luprec", 2), new XElement("polyline", "0,0 30,40 30,52.5"), empty ? null : new[] { Block("1A", "К1", "anchor", "СВ95-3:2:", "F207:3:у опоры"),
             Block("1B", "К1", "anchor", "СВ95-3:2:", "F207:3:на подкосе"), Block("1C", "ЗУ-1", "ground", "Уголок 50х50х5:7.5:", "Хомут:4:") }).Save(drawing);
         string settings = Path.Combine(start.resources, "settings.xml");
         XElement xSettings = XElement.Load(settings);
@@ -117,6 +117,23 @@ public class SpecificationTests : IDisposable
         Assert.Equal(1, Specification(cad, "1"));
 
         Assert.Empty(XElement.Load(drawing).Elements("table"));
+    }
+
+    /// <summary>A conductor and a trench inserted along the 62.5 m polyline count their drawn length, handed over with the selection.</summary>
+    [Fact]
+    public void Specification_ConductorAndTrench_DrawnLength()
+    {
+        var cad = Start(empty: true);
+        cad.InsertConductorToDrawing("СИП-4 4х70");
+        cad.InsertTrenchToDrawing("ТК-10-1");
+
+        Specification(cad, "1");
+
+        var rows = XElement.Load(drawing).Elements("table").Single().Elements("row").Select(r => r.Elements("cell").Select(c => c.Value).ToArray())
+            .Where(r => r.Length > 2).ToDictionary(r => r[2], r => r[6]);
+        Assert.Equal("63", rows["СИП-4 4х70"]); // 62.5 x 1 x 1, rounded up
+        Assert.Equal("500", rows["Кирпич М100"]); // 8 per metre
+        Assert.Equal("62,5", rows["ЛСЭ-150"]);
     }
 
     [Fact]
