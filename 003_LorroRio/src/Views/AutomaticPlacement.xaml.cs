@@ -10,6 +10,7 @@ namespace LorroRio.Views
         public AutomaticPlacement(object context)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             // Set after InitializeComponent; all bindings in the window resolve against this
             // object.
             this.DataContext = context;

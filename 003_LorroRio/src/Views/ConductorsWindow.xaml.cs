@@ -11,6 +11,7 @@ namespace LorroRio.Views
         public ConductorsWindow(object veiwModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.DataContext = veiwModel;
         }
 

@@ -14,6 +14,7 @@ namespace LorroRio.Views
         public GroupEditorWindow(GroupEditorViewModel viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.viewModel = viewModel;
             this.DataContext = viewModel;
         }

@@ -19,6 +19,7 @@ namespace LorroRio.Views
         public MechWindow(object viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.DataContext = viewModel;
             // Handler on the window catches Validation.Error bubbling from every child. Only
             // bindings with NotifyOnValidationError raise it.

@@ -21,6 +21,7 @@ namespace LorroRio.Views
         public PartsWindow(PartsWindowViewModel viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.viewModel = viewModel;
             DataContext = viewModel;
         }

@@ -10,6 +10,7 @@ namespace LorroRio.Views
         public StructurePropertiesControl(object viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.DataContext = viewModel;
         }
     }

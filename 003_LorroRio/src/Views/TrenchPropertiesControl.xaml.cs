@@ -10,6 +10,7 @@ namespace LorroRio.Views
         public TrenchPropertiesControl(object viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             this.DataContext = viewModel;
         }
     }

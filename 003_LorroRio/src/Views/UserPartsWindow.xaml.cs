@@ -10,6 +10,7 @@ namespace LorroRio.Views
         public UserPartsWindow(object viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             // The collection sources in the resources bind to this object too.
             this.DataContext = viewModel;
         }
