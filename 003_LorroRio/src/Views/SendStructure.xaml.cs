@@ -14,6 +14,7 @@ namespace LorroRio.Views
         public SendStructure(object viewModel)
         {
             this.InitializeComponent();
+            ViewBindings.Prepare(this);
             // Any object may be the binding source; nothing here checks its type or null.
             DataContext = viewModel;
         }
