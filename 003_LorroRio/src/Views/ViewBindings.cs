@@ -13,8 +13,8 @@ namespace LorroRio.Views
     public static class ViewBindings
     {
         /// <summary>
-        /// Called by the view's constructor before its DataContext is set (a binding keeps the culture
-        /// of its first conversion). Every binding in the view then converts in the UI culture, the one
+        /// Called by the view's constructor before its DataContext is set, so that the first conversion
+        /// already has it. Every binding in the view then converts in the UI culture, the one
         /// MechWindow's key filters take the decimal separator from, instead of WPF's default en-US.
         /// A text box updates its source when it loses focus, which an IsDefault button run by Enter
         /// or a menu item (a focus scope of its own) does not make it do; so a button's or menu item's
