@@ -653,7 +653,8 @@ namespace LorroRio
             for (var i = 0; i < bom.ConductorsMarkingsTable.Rows.Count; i++)
             {
                 var column = bom.ConductorsMarkingsTable.Rows[i];
-                var rowIndexDataCells = i + rowIndexPoles ;
+                // Метки пролётов пишутся в строку самого провода в таблице опор (наименование начинается с его ID).
+                var rowIndexDataCells = rowIndexPoles + bom.PolesTable.Rows.IndexOf(bom.PolesTable.AsEnumerable().First(r => r.Field<string>(2).StartsWith(column.Field<string>(0) + " ")));
                 int index = 1;
                 int index1 = 0;
                 while (index < bom.ConductorsMarkingsTable.Columns.Count)
