@@ -189,6 +189,23 @@ namespace LorroRio
                 form.ShowDialog();
         }
 
+        /// <summary>Спецификация линий чертежа по опорам (PolishBom) в Excel, в файл, выбранный пользователем.</summary>
+        public void BomForPoland()
+        {
+            var bom = new PolishBom(cadFacade.GetLinesForPolishBom(out LinkedList<StructurePolishBom> unattachedServiceLines), unattachedServiceLines);
+            using (var dialog = new SaveFileDialog { Filter = "Excel (*.xlsx)|*.xlsx", FileName = Res_Strings.BOM + ".xlsx", InitialDirectory = cadFacade.GetActiveDrawingDirectory() })
+            {
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return;
+                if (File.Exists(dialog.FileName) && !IOHelper.CanWrite(dialog.FileName))
+                {
+                    MessageBox.Show(Res_Strings.fileAccessDenied, Res_Strings.Export, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
+                ExportToExcel.ExportBomForPoland(dialog.FileName, bom);
+            }
+        }
+
         public void GroupEditor(Dictionary<string, XElement> selection)
         {
             new GroupEditorWindow(new GroupEditorViewModel(Structures(selection), preferencesRepository, cadFacade)).ShowDialog();

@@ -47,5 +47,11 @@ namespace LorroRio
         void InsertConductorToDrawing(string id);
         /// <summary>Вставить траншею в виде блока в АКАД.</summary>
         void InsertTrenchToDrawing(string id);
+
+        /// <summary>Получить линии чертежа для спецификации PolishBom: опоры по порядку вдоль линии (с пролётом до
+        /// следующей опоры, углом поворота линии и присоединёнными к ним ответвлениями и заземлениями), провод линии
+        /// с длиной линии и дополнительные детали линии.</summary>
+        /// <param name="unattachedServiceLines">Ответвления и заземления, не присоединённые ни к одной опоре.</param>
+        LinkedList<LinePolishBom> GetLinesForPolishBom(out LinkedList<StructurePolishBom> unattachedServiceLines);
     }
 }
