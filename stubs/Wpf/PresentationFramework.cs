@@ -1,11 +1,16 @@
 // Stand-in for WPF's PresentationFramework.dll, which Mono lacks: only the types LorroRio touches
-// outside its WPF windows (MessageBox, CollectionViewSource, PropertyGroupDescription), so that
-// its start-up, the drawing view models and the Windows Forms jobs load and run under Mono.
-// A message box writes its text to the console and answers as a user who confirms.
+// outside its WPF windows (MessageBox, CollectionViewSource, PropertyGroupDescription, the file
+// dialogs), so that its start-up, the view models and the Windows Forms jobs load and run under Mono.
+// A message box writes its text to the console and answers as a user who confirms. So do the file
+// dialogs: a save dialog keeps the file name the code proposes (in the current folder when it names
+// none); an open dialog answers with the file named by the environment variable WPF_OPEN_FILE, and
+// as a user who cancels when it is not set.
 // WPF windows and controls are not here: they still do not run under Mono.
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 
 [assembly: AssemblyVersion("4.0.0.0")]
@@ -64,6 +69,45 @@ namespace System.Windows.Data
         public override object GroupNameFromItem(object item, int level, CultureInfo culture)
         {
             return item.GetType().GetProperty(PropertyName)?.GetValue(item);
+        }
+    }
+}
+
+namespace Microsoft.Win32
+{
+    // LorroRio's compiled code names the members where WPF declares them: ShowDialog on
+    // CommonDialog, FileName, Filter and DefaultExt on FileDialog.
+    public abstract class CommonDialog
+    {
+        public abstract bool? ShowDialog();
+    }
+
+    public abstract class FileDialog : CommonDialog
+    {
+        public string DefaultExt { get; set; }
+
+        public string FileName { get; set; } = string.Empty;
+
+        public string Filter { get; set; }
+    }
+
+    public sealed class SaveFileDialog : FileDialog
+    {
+        public override bool? ShowDialog()
+        {
+            FileName = Path.GetFullPath(FileName);
+            return true;
+        }
+    }
+
+    public sealed class OpenFileDialog : FileDialog
+    {
+        public bool Multiselect { get; set; }
+
+        public override bool? ShowDialog()
+        {
+            FileName = Environment.GetEnvironmentVariable("WPF_OPEN_FILE") ?? string.Empty;
+            return FileName.Length > 0;
         }
     }
 }
