@@ -1,44 +1,36 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Xml.Serialization;
 using LorroRio;
 using LorroRio.ViewModels;
 using Xunit;
 
 /// <summary>
-/// New / Save / Open of a mechanical calculation (.slm). The file dialogs do not run under Mono: Save goes
-/// through the method both save commands call with the dialog's path, Open reads the file as its command does.
+/// New / Save / Save as / Open of a mechanical calculation (.slm) through the window's commands. The save dialog keeps
+/// the proposed name in the current folder (the resources copy); the open dialog answers with the file in WPF_OPEN_FILE.
 /// </summary>
 [Collection("LorroRio statics")]
 public class MechFileTests : IDisposable
 {
     private readonly StartTests start = new StartTests();
+    private readonly string folder = Directory.GetCurrentDirectory();
+
+    public MechFileTests()
+    {
+        new Commands(start.cad, start.resources);
+        Directory.SetCurrentDirectory(start.resources);
+    }
 
     public void Dispose()
     {
+        Directory.SetCurrentDirectory(folder);
+        Environment.SetEnvironmentVariable("WPF_OPEN_FILE", null);
         start.Dispose();
-    }
-
-    /// <summary>What Save / Save as do with the path their dialog returns (the commands themselves need
-    /// Microsoft.Win32.SaveFileDialog, which the PresentationFramework stand-in lacks).</summary>
-    private static bool Save(MechWindowViewModel window, string file)
-    {
-        return (bool)typeof(MechWindowViewModel).GetMethod("SaveCalculationToFile", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(window, new object[] { file, window.CurrentModel });
-    }
-
-    private static CalculationViewModel Open(string file)
-    {
-        using (var fs = File.OpenRead(file))
-            return new XmlSerializer(typeof(CalculationViewModel)).Deserialize(fs) as CalculationViewModel;
     }
 
     [Fact]
     public void NewCalculation_SavedAndOpened_KeepsInputs()
     {
-        new Commands(start.cad, start.resources);
         var window = new MechWindowViewModel();
         window.NewCalculation.Execute(null);
         CalculationViewModel model = window.CurrentModel;
@@ -50,9 +42,12 @@ public class MechFileTests : IDisposable
         model.Opts_UseAverageSpan = true;
         string file = Path.Combine(start.resources, model.Name + ".slm");
 
-        Assert.True(Save(window, file));
-        CalculationViewModel opened = Open(file);
+        window.SaveCalculation.Execute(null);
+        Environment.SetEnvironmentVariable("WPF_OPEN_FILE", file);
+        window.OpenCalculation.Execute(null);
+        CalculationViewModel opened = window.CurrentModel;
 
+        Assert.NotSame(model, opened);
         Assert.Equal(model.Name, opened.Name);
         Assert.Equal("СВ95-3", opened.SelectedPole);
         Assert.Equal(2.5, opened.SelectedDepth); // not reset by the pole read before it
@@ -70,15 +65,14 @@ public class MechFileTests : IDisposable
     }
 
     [Fact]
-    public void Save_FileInUse_LeftAsItWas()
+    public void SaveAs_FileInUse_LeftAsItWas()
     {
-        new Commands(start.cad, start.resources);
         var window = new MechWindowViewModel();
-        string file = Path.Combine(start.resources, "busy.slm");
+        string file = Path.Combine(start.resources, "Расчет N1.slm"); // the name Save as proposes for the first calculation
         File.WriteAllText(file, string.Empty);
 
         using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
-            Assert.False(Save(window, file)); // RS.fileAccessDenied shown
+            window.SaveCalculationAs.Execute(null); // RS.fileAccessDenied shown
 
         Assert.Equal(0, new FileInfo(file).Length);
     }
