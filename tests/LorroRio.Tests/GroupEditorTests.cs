@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using ClosedXML.Excel;
 using LorroRio;
 using LorroRio.ViewModels;
+using QuaraVel.Application.Resources;
 using Xunit;
 
 /// <summary>Group editor over the poles of the drawing, as Commands.GroupEditor builds it.</summary>
@@ -12,9 +15,11 @@ using Xunit;
 public class GroupEditorTests : IDisposable
 {
     private readonly StartTests start = new StartTests();
+    private readonly string folder = Directory.GetCurrentDirectory();
 
     public void Dispose()
     {
+        Directory.SetCurrentDirectory(folder);
         start.Dispose();
     }
 
@@ -86,5 +91,23 @@ public class GroupEditorTests : IDisposable
         Assert.Equal(new[] { "CS10.3", "ES1500", "PA1500", "СВ95-3" }, saved["П1"].Descendants("Item").Select(i => (string)i.Attribute("name")));
         Assert.Equal(new[] { "7", "", "" }, new[] { "К1", "П1", "ЗУ-1" }.Select(n => (string)saved[n].Attribute("number")));
         Assert.Null(editor.DataTbl.GetChanges());
+    }
+
+    [Fact]
+    public void ExportToExcel_WritesPartsByHeadingWithPoleColumns()
+    {
+        new Commands(start.cad, start.resources);
+        var editor = new GroupEditorViewModel(DrawingObjectTests.Poles(start, "К1", "П1", "ЗУ-1"), FactoryDB.PreferencesRepository, start.cad);
+        Directory.SetCurrentDirectory(start.resources); // the save dialog keeps the proposed name in the current folder
+
+        editor.ExportToExcel.Execute(null);
+
+        using (var wb = new XLWorkbook(Path.Combine(start.resources, Res_Strings.BOM + ".xlsx")))
+        {
+            IXLWorksheet ws = wb.Worksheet("BOM");
+            Assert.Equal(new[] { "ЗУ-1", "К1", "П1", "Всего" }, ws.Range("C1:F1").Cells().Select(c => c.GetString()));
+            Assert.Equal(new[] { "Опоры", "Линейная арматура", "Заземляющие устройства" }, new[] { "A4", "A7", "A14" }.Select(a => ws.Cell(a).GetString()));
+            Assert.Equal(new[] { "F207", "", "3", "2", "5", "м" }, ws.Range("B10:G10").Cells().Select(c => c.GetString()));
+        }
     }
 }
