@@ -63,9 +63,9 @@ namespace Mech
             resultTable.Rows[2].Cells[numOfColsFor1Reg + 1].MergeRight = numOfColsFor1Reg - 1;
             resultTable.Rows[2].Cells[2 * numOfColsFor1Reg + 1].MergeRight = numOfColsFor1Reg - 1;
             resultTable.Rows[2].Cells[3 * numOfColsFor1Reg + 1].MergeRight = numOfColsFor1Reg - 1;
-            // This is cell 16 while its neighbours start at 1, 5 and 9. It merges past the last
-            // column, which is 16.
-            resultTable.Rows[2].Cells[4 * numOfColsFor1Reg].MergeRight = numOfColsFor1Reg - 1;
+            // Cell 16 is the last column, already inside the fourth region's merge from cell 13:
+            // it merges nothing further.
+            resultTable.Rows[2].Cells[4 * numOfColsFor1Reg].MergeRight = 0;
             resultTable.Rows[3].Cells[1].MergeRight = numOfCols - 1;
             // Block titles span all 17 columns: MergeRight of numOfCols counts the columns to the
             // right of cell 0.
@@ -762,9 +762,8 @@ namespace Mech
             var U = variant.Feeders.Max(n => n.Voltage);
             if (U <= 1000)
             {
-                // This counts strictly below 1000 while the branch above takes U ≤ 1000, so a
-                // feeder at exactly 1000 V falls in the branch but is not counted.
-                var NotBigger = variant.Feeders.Count(n => n.Voltage < 1000);
+                // Counts the feeders up to 1000 V, the same band as the branch above.
+                var NotBigger = variant.Feeders.Count(n => n.Voltage <= 1000);
                 if (NotBigger == 1)
                 {
                     return 0.9;
@@ -794,7 +793,7 @@ namespace Mech
             var U = variant.Feeders.Max(n => n.Voltage);
             if (U <= 1000)            
             {
-                var NotBigger = variant.Feeders.Count(n => n.Voltage < 1000);
+                var NotBigger = variant.Feeders.Count(n => n.Voltage <= 1000);
                 if (NotBigger == 1)
                 {
                     return 0.9;
@@ -1231,7 +1230,7 @@ namespace Mech
             ///в результат записываем различные режимы работы провода
             result.States_pue = new List<State>
                 {
-                    new State("ВГ (Pmax)", cc.tг, gammaMax),
+                    new State("ВГ (Pmax)", tPmax, gammaMax),
                     new State("В", cc.tw0, gamma6),
                     new State("(-5)Г", cc.tг, gamma3),
                     new State("tmin", cc.tmin, gamma1),

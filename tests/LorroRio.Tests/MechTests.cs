@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Mech;
+using MigraDocCore.DocumentObjectModel.Tables;
 using PdfSharpCore.Pdf.IO;
 using Xunit;
 
@@ -47,6 +49,15 @@ public class MechTests
     }
 
     [Fact]
+    public void ReliabilityFactors_OneFeederUpTo1000V()
+    {
+        var variant = Line(new Conductor("СИП-2 3х70+1х70", 0.036, 1.1, 2.8e-4, 6.25e10, 2.3e-5, 15000, 10000, 10000, 7000, 7, 1000, 6, 5, 0.1));
+
+        Assert.Equal(0.9, Engine.γ_nw(variant));
+        Assert.Equal(0.9, Engine.γ_nг(variant));
+    }
+
+    [Fact]
     public void ComputeClearanceSpan_ReturnsLastSpanThatKeepsClearance()
     {
         var wire = Wire(7000);
@@ -80,6 +91,8 @@ public class MechTests
         Engine.ComputeClearanceSpan(climat, variant, pdf, true);
         Assert.True(Engine.ComputeWindSpan(climat, climatWP, variant, pole, pdf, true) > 0);
         Engine.CalculateSpansTable(new List<Variant> { variant }, pole, climat, pdf);
+        Table spans = pdf.document.LastSection.Elements.OfType<Table>().Last();
+        Assert.All(spans.Rows.Cast<Row>().SelectMany(r => r.Cells.Cast<Cell>()), c => Assert.True(c.Column.Index + c.MergeRight < spans.Columns.Count));
         pdf.Save(file);
 
         using (var document = PdfReader.Open(file, PdfDocumentOpenMode.Import))
