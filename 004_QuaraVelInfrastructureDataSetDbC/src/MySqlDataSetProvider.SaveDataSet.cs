@@ -13,21 +13,30 @@ namespace QuaraVel.Infrastructure.DataSet.DbContext
             // If the set isn't a lepDataSet, ds is null and the first Update throws inside the
             // try.
             var ds = dataSet as lepDataSet;
+            // The three updates run in one transaction on the adapters' shared connection, and the
+            // rows are accepted only after the commit.
+            var connection = taElements.SelectCommand.Connection;
+            connection.Open();
+            var transaction = connection.BeginTransaction();
             try
             {
+                taElements.AcceptChangesDuringUpdate = taDwgobjects.AcceptChangesDuringUpdate = taDwgobjectsElements.AcceptChangesDuringUpdate = false;
                 taElements.Update(ds.elements);
                 taDwgobjects.Update(ds.dwgobjects);
-                // The updates run as separate calls with no transaction, so a failure part way
-                // leaves the earlier tables already written.
                 taDwgobjectsElements.Update(ds.dwgobjects_elements);
+                transaction.Commit();
                 dataSet.AcceptChanges();
             }
             catch (Exception e)
             {
-                // Throws away all pending edits in the in-memory set, including any already sent
-                // to the database, then rethrows.
-                dataSet.RejectChanges();
+                // A failure part way leaves the database as it was and keeps all pending edits in
+                // the in-memory set, so the save can be repeated; then rethrows.
+                transaction.Rollback();
                 throw;
+            }
+            finally
+            {
+                connection.Close();
             }
         }
 

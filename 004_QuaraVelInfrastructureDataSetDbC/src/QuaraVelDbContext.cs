@@ -49,9 +49,9 @@ namespace QuaraVel.Infrastructure.DataSet.DbContext
 
         public void SaveLocalDataBase()
         {
-            // The guard refuses to save when the context was loaded from the local database; it
-            // allows the save in Remote and None modes.
-            if (Mode == QuaraVelDbContextMode.Local)
+            // The guard allows the save only of a context loaded from the server: one loaded from
+            // the local database, or none loaded yet, is refused.
+            if (Mode != QuaraVelDbContextMode.Remote)
             {
                 throw new InvalidOperationException("Сначала подключитесь к серверу в сети");
             }

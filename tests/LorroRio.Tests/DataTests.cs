@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
@@ -78,11 +79,12 @@ public class DataTests
     }
 
     [Fact]
-    public void Context_RefusesLocalSaveAfterLocalLoad()
+    public void Context_RefusesLocalSaveBeforeAndAfterLocalLoad()
     {
         string file = SavedZip("СИП-4 4х25");
         var context = new QuaraVelDbContext(new ZipDataSetProvider(Zip(file)), null);
 
+        Assert.Throws<InvalidOperationException>(() => context.SaveLocalDataBase()); // nothing loaded: the zip stays whole
         context.LoadFromLocalDatabase();
 
         Assert.Equal(QuaraVelDbContextMode.Local, context.Mode);
@@ -163,5 +165,12 @@ public class DataTests
         Assert.False(ds.elements.Rows.Contains(id));
         Assert.False(ds.dwgobjects.Rows.Contains(id));
         Assert.DoesNotContain(ds.dwgobjects_elements, n => n.Field<string>("id_dwgobject") == id);
+
+        // A later table failing (its pole left out) writes nothing and keeps the edits for another save.
+        AddCopyOfFirst(ds.elements, "id_element", id);
+        AddCopyOfFirst(ds.dwgobjects_elements, "id", DBNull.Value, "id_dwgobject", DBNull.Value, "id_element", id);
+        Assert.ThrowsAny<DbException>(() => provider.SaveDataSet(ds));
+        Assert.Equal(DataRowState.Added, ds.elements.Rows.Find(id).RowState);
+        Assert.False(provider.LoadDataSet<lepDataSet>().elements.Rows.Contains(id));
     }
 }
