@@ -48,23 +48,26 @@ namespace QuaraVel.Infrastructure.DataSet.Providers.Zip
             var password = _builder["password"] as string;
             var entryName = _builder["entry"] as string;
 
-            var stream = new ZipOutputStream(File.Create(file));
-            stream.Password = password;
-            // Setting AESKeySize makes the entry AES-256 encrypted with the password set above.
-            var entry = new ZipEntry(entryName) { DateTime = DateTime.Now, AESKeySize = 256 };
-            stream.PutNextEntry(entry);
-            var buffer = new byte[4096];
-            using (var memoryStream = new MemoryStream())
+            // The using closes the archive and its FileStream also when writing throws.
+            using (var stream = new ZipOutputStream(File.Create(file)))
             {
-                dataSet.WriteXml(memoryStream);
-                memoryStream.Position = 0;
-                StreamUtils.Copy(memoryStream, stream, buffer);
+                stream.Password = password;
+                // Setting AESKeySize makes the entry AES-256 encrypted with the password set above.
+                var entry = new ZipEntry(entryName) { DateTime = DateTime.Now, AESKeySize = 256 };
+                stream.PutNextEntry(entry);
+                var buffer = new byte[4096];
+                using (var memoryStream = new MemoryStream())
+                {
+                    dataSet.WriteXml(memoryStream);
+                    memoryStream.Position = 0;
+                    StreamUtils.Copy(memoryStream, stream, buffer);
+                }
+                stream.CloseEntry();
+                // Closing with IsStreamOwner set also closes the FileStream from File.Create, flushing
+                // the archive to disk.
+                stream.IsStreamOwner = true;
+                stream.Close();
             }
-            stream.CloseEntry();
-            // Closing with IsStreamOwner set also closes the FileStream from File.Create, flushing
-            // the archive to disk.
-            stream.IsStreamOwner = true;
-            stream.Close();
         }
 
         private MemoryStream ExtractZipFile()
