@@ -213,8 +213,8 @@ namespace LorroRio
         {
             var table = (DataTable) DbContext.Context.suppliers;
 
-            // Find returns null for an unknown supplier ID, and the null check below then
-            // dereferences that row. A null supplier argument reaches Find as the key.
+            // Find returns null for an unknown supplier ID, which is then shown as it is. A null
+            // supplier argument reaches Find as the key.
             var row = table.Rows.Find(supplier);
 
             var location = PreferencesRepository.GetPreferences().Location;
@@ -225,7 +225,7 @@ namespace LorroRio
                 return supplier;
             }
 
-            if (row.Field<string>(location) == null)
+            if (row == null || row.Field<string>(location) == null)
             {
                 return supplier;
             }

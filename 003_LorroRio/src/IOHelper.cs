@@ -122,7 +122,11 @@ namespace LorroRio
                 }
                 if (File.Exists(tempFileName) && (new FileInfo(tempFileName).Length > 1024))
                 {
-                    File.Replace(tempFileName, localFileName, backupFileName);
+                    // The first download has no local file to replace or back up.
+                    if (File.Exists(localFileName))
+                        File.Replace(tempFileName, localFileName, backupFileName);
+                    else
+                        File.Move(tempFileName, localFileName);
                     return true;
                 }
                 return false;
@@ -158,9 +162,10 @@ namespace LorroRio
             req.ContentLength = sentData.Length;
             try
             {
-                Stream sendStream = req.GetRequestStream();
-                sendStream.Write(sentData, 0, sentData.Length);
-                sendStream.Close();
+                using (Stream sendStream = req.GetRequestStream())
+                {
+                    sendStream.Write(sentData, 0, sentData.Length);
+                }
             }
             catch (Exception exc)
             {
@@ -245,7 +250,8 @@ namespace LorroRio
                 {
                     weightText = weight.Value.ToString(new CultureInfo("en-US"));
                 }
-                string ans = LorroRio.IOHelper.Post("user_id=" + PreferencesRepository.GetPreferences().UserID + "&email=" + PreferencesRepository.GetPreferences().Email + "&id_default_heading=" + r.Field<int>("id_default_heading").ToString() + "&id_element=" + r.Field<string>("id_element") + "&longName=" + r.Field<string>("longName") + "&language=" + PreferencesRepository.GetPreferences().Culture.TwoLetterISOLanguageName + "&code=" + r.Field<string>("code") + "&originFactory=" + r.Field<string>("originFactory") + "&unit=" + r.Field<string>("unit") + "&weight=" + weightText);
+                // Each value is URL-encoded, so "&", "=" or "+" in a name stays in its field.
+                string ans = LorroRio.IOHelper.Post("user_id=" + WebUtility.UrlEncode(PreferencesRepository.GetPreferences().UserID) + "&email=" + WebUtility.UrlEncode(PreferencesRepository.GetPreferences().Email) + "&id_default_heading=" + r.Field<int>("id_default_heading").ToString() + "&id_element=" + WebUtility.UrlEncode(r.Field<string>("id_element")) + "&longName=" + WebUtility.UrlEncode(r.Field<string>("longName")) + "&language=" + PreferencesRepository.GetPreferences().Culture.TwoLetterISOLanguageName + "&code=" + WebUtility.UrlEncode(r.Field<string>("code")) + "&originFactory=" + WebUtility.UrlEncode(r.Field<string>("originFactory")) + "&unit=" + WebUtility.UrlEncode(r.Field<string>("unit")) + "&weight=" + weightText);
 
                 if (ans != "OK")
                 {

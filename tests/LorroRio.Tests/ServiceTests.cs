@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using LorroRio;
@@ -95,12 +97,17 @@ public class ServiceTests : IDisposable
 
         Assert.Equal(local, K1());
         Assert.False(File.Exists(Path.Combine(start.resources, "database.zip.backup")));
+
+        File.Delete(Path.Combine(start.resources, "database.zip")); // a first download: no local file yet
+        commands.UpdateDatabase();
+        Assert.Equal("К1 с сервера", K1());
     }
 
     [Fact]
     public void SendUserParts_StoresRows_ReportsRejectedRow()
     {
         DataTable parts = FactoryDB.Userdatabase.UserElements; // the user's "Хомут"
+        parts.Rows[0]["longName"] = "Хомут & скоба 1+1=2";
         parts.Rows.Add(0, "");
         TextWriter console = Console.Out;
         var output = new StringWriter();
@@ -115,8 +122,10 @@ public class ServiceTests : IDisposable
         }
 
         string stored = Assert.Single(File.ReadAllLines(Path.Combine(data, "parts.txt")));
-        Assert.Contains("&id_element=Хомут&", stored);
-        Assert.Contains("&weight=0.5", stored);
+        var fields = stored.Split('&').Select(f => f.Split('=')).ToDictionary(f => f[0], f => WebUtility.UrlDecode(f[1]));
+        Assert.Equal("Хомут", fields["id_element"]);
+        Assert.Equal("Хомут & скоба 1+1=2", fields["longName"]);
+        Assert.Equal("0.5", fields["weight"]);
         Assert.Contains("Хомут\t\t- OK", output.ToString());
         Assert.Contains("\t\t- Error: id_element is missing", output.ToString());
         Assert.Contains("В процессе отправки возникли ошибки.", output.ToString());

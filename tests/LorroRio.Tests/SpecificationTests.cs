@@ -141,6 +141,7 @@ public class SpecificationTests : IDisposable
     {
         var cad = Start();
         string file = Path.Combine(start.resources, "Спецификация.xlsx");
+        DAL.DbContext.Context.elements.Rows.Find("F207")["originFactory"] = "Завод-Х"; // not among the suppliers: shown as it is
 
         ExportToExcel.SpecificationToXLSX(file, Bom(cad), false);
 
@@ -156,8 +157,8 @@ public class SpecificationTests : IDisposable
             Assert.True(ws.Row(6).IsEmpty());
             Assert.Equal(new[] { "1.2", "Линейная арматура" }, new[] { ws.Cell("B7").GetString(), ws.Cell("C7").GetString() });
             Assert.Equal(XLFontUnderlineValues.None, ws.Cell("C7").Style.Font.Underline);
-            Assert.Equal(new object[] { "1.2.1", "F207", 6.0, "у опоры" + Environment.NewLine + "на подкосе" },
-                new[] { ws.Cell("B8").Value, ws.Cell("D8").Value, ws.Cell("H8").Value, ws.Cell("J8").Value });
+            Assert.Equal(new object[] { "1.2.1", "F207", "Завод-Х", 6.0, "у опоры" + Environment.NewLine + "на подкосе" },
+                new[] { ws.Cell("B8").Value, ws.Cell("D8").Value, ws.Cell("F8").Value, ws.Cell("H8").Value, ws.Cell("J8").Value });
             Assert.Equal(new[] { "2", "Заземляющие устройства" }, new[] { ws.Cell("B10").GetString(), ws.Cell("C10").GetString() });
             Assert.Equal(new[] { "2.2.1", "Хомут" }, new[] { ws.Cell("B14").GetString(), ws.Cell("D14").GetString() });
             Assert.Equal(14, ws.LastRowUsed().RowNumber());
