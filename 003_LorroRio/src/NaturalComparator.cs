@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using System.Text;
 
 namespace LorroRio
@@ -30,8 +31,9 @@ namespace LorroRio
             if (s1 == null || s2 == null)
                 return 0;
 
-            int thisMarker = 0, thisNumericChunk = 0;
-            int thatMarker = 0, thatNumericChunk = 0;
+            // Digit runs are compared as BigInteger, so a run of any length fits.
+            int thisMarker = 0; BigInteger thisNumericChunk = 0;
+            int thatMarker = 0; BigInteger thatNumericChunk = 0;
 
             while (thisMarker < s1.Length || thatMarker < s2.Length)
             {
@@ -70,9 +72,9 @@ namespace LorroRio
 
                 if (Char.IsDigit(thisChunk[0]) && Char.IsDigit(thatChunk[0]))
                 {
-                    int thisNumericChunk1 = Convert.ToInt32(thisChunk.ToString());
+                    BigInteger thisNumericChunk1 = BigInteger.Parse(thisChunk.ToString());
                     thisNumericChunk = thisNumericChunk1;
-                    int thatNumericChunk1 = Convert.ToInt32(thatChunk.ToString());
+                    BigInteger thatNumericChunk1 = BigInteger.Parse(thatChunk.ToString());
                     thatNumericChunk = thatNumericChunk1;
 
                     if (thisNumericChunk1 < thatNumericChunk1)

@@ -57,6 +57,11 @@ public class GroupEditorTests : IDisposable
         var rows = table.Elements("row").Select(r => r.Elements("cell").Select(c => c.Value).ToArray()).ToList();
         Assert.Equal(new[] { "К1", "П1" }, rows[0].Skip(4).Take(2));
         Assert.Equal(new[] { "3", "2", "5" }, rows.Single(r => r[3] == "F207").Skip(4).Take(3));
+
+        poles.Single(p => p.Name == "К1").Number = "10000000001"; // columns by number, digit runs compared as numbers of any length
+        poles.Single(p => p.Name == "П1").Number = "9";
+        editor = new GroupEditorViewModel(poles, FactoryDB.PreferencesRepository, start.cad);
+        Assert.Equal(new[] { "ЗУ-1", "П1", "К1" }, editor.DataTbl.Columns.Cast<DataColumn>().Skip(4).Take(3).Select(c => c.Caption));
     }
 
     [Fact]
@@ -91,6 +96,35 @@ public class GroupEditorTests : IDisposable
         Assert.Equal(new[] { "CS10.3", "ES1500", "PA1500", "СВ95-3" }, saved["П1"].Descendants("Item").Select(i => (string)i.Attribute("name")));
         Assert.Equal(new[] { "7", "", "" }, new[] { "К1", "П1", "ЗУ-1" }.Select(n => (string)saved[n].Attribute("number")));
         Assert.Null(editor.DataTbl.GetChanges());
+    }
+
+    [Fact]
+    public void Save_PartHeldTwiceOrLeftOutOfBom_EditedAndDeletedWhole()
+    {
+        new Commands(start.cad, start.resources);
+        List<StructureDrawingViewModel> poles = DrawingObjectTests.Poles(start, "К1", "П1");
+        StructureDrawingViewModel k1 = poles.Single(p => p.Name == "К1"), p1 = poles.Single(p => p.Name == "П1");
+        k1.Parts.Add(FactoryDB.CreatePart("F207", 1, true, "")); // К1 holds F207 as 3 + 1
+        k1.Parts.Add(FactoryDB.CreatePart("СВ95-3", 1, true, "")); // and СВ95-3 as 2 + 1
+        k1.Parts.Add(FactoryDB.CreatePart("ES1500", 1, false, "")); // left out of the BOM: a blank cell
+        p1.Parts.Add(FactoryDB.CreatePart("СВ95-3", 1, false, ""));
+        var editor = new GroupEditorViewModel(poles, FactoryDB.PreferencesRepository, start.cad);
+
+        editor.DeletePart.Execute(null); // no row selected
+        Assert.Equal("4", Row(editor, "F207")["pref" + k1.Handle]);
+        Row(editor, "F207")["pref" + p1.Handle] = "2.5";
+        Row(editor, "ES1500")["pref" + p1.Handle] = "3";
+        editor.SelectedRow = Row(editor, "СВ95-3");
+        editor.DeletePart.Execute(null);
+        editor.Save.Execute(null);
+
+        Dictionary<string, XElement> saved = SavedPoles();
+        Func<string, string, string[]> items = (pole, id) => saved[pole].Descendants("Item").Where(i => (string)i.Attribute("name") == id)
+            .Select(i => (string)i.Attribute("count") + " " + (string)i.Attribute("sendInSpecification")).ToArray();
+        Assert.Equal(new[] { "4 True" }, items("К1", "F207"));
+        Assert.Equal(new[] { "1 False" }, items("К1", "ES1500"));
+        Assert.Empty(items("К1", "СВ95-3"));
+        Assert.Equal(new[] { "1 False" }, items("П1", "СВ95-3"));
     }
 
     [Fact]

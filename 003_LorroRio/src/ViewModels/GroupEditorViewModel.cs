@@ -103,8 +103,8 @@ namespace LorroRio.ViewModels
                 return deletePart ?? (deletePart = new RelayCommand(obj =>
                 {
                     // Row 0 is the structure-number row and its item_name is blank spaces, so the
-                    // trim check keeps it from being deleted.
-                    if (SelectedRow.Row.Field<string>("item_name").Trim() != string.Empty)
+                    // trim check keeps it from being deleted. Without a selected row nothing is deleted.
+                    if (SelectedRow != null && SelectedRow.Row.Field<string>("item_name").Trim() != string.Empty)
                     {
                         SelectedRow.Delete();
                     }
@@ -118,9 +118,9 @@ namespace LorroRio.ViewModels
             {
                 return replacePart ?? (replacePart = new RelayCommand(obj =>
                 {
-                    string value = SelectedRow.Row.Field<string>("item_name");
+                    string value = SelectedRow?.Row.Field<string>("item_name");
                     // Blank item_name marks the structure-number row, which has no part to
-                    // replace.
+                    // replace, as does no selected row.
                     if (String.IsNullOrWhiteSpace(value))
                         return;
 
@@ -339,14 +339,15 @@ namespace LorroRio.ViewModels
                                                 case DataRowState.Deleted:
                                                     {
                                                         // A deleted row only has an Original version, so the
-                                                        // id is read from there and the part removed from
-                                                        // this structure if present.
+                                                        // id is read from there and every entry of the part
+                                                        // that the table shows (UseInTheBOM) removed from this
+                                                        // structure.
                                                         var id = row.Field<string>("item_name", DataRowVersion.Original);
-                                                        if (!dwgObj.Parts.Where(n => n.ID_element == id).Any())
+                                                        if (!dwgObj.Parts.Where(n => n.ID_element == id && n.UseInTheBOM).Any())
                                                             continue;
 
-                                                        Part findPart = dwgObj.Parts.Where(n => n.ID_element == id).First();
-                                                        dwgObj.Parts.Remove(findPart);
+                                                        foreach (Part findPart in dwgObj.Parts.Where(n => n.ID_element == id && n.UseInTheBOM).ToList())
+                                                            dwgObj.Parts.Remove(findPart);
                                                         continue;
                                                     }
 
@@ -368,27 +369,31 @@ namespace LorroRio.ViewModels
                                                             return;
                                                         }
 
-                                                        // A blank or zero quantity removes the part from
-                                                        // this structure.
+                                                        // A blank or zero quantity removes the part's entries
+                                                        // that the table shows from this structure; entries
+                                                        // left out of the BOM stay.
                                                         if (string.IsNullOrWhiteSpace(val) || number == 0)
                                                         {
-                                                            if (!dwgObj.Parts.Where(n => n.ID_element == idChanged).Any())
+                                                            if (!dwgObj.Parts.Where(n => n.ID_element == idChanged && n.UseInTheBOM).Any())
                                                                 continue;
 
-                                                            Part findPart = dwgObj.Parts.Where(n => n.ID_element == idChanged).First();
-                                                            dwgObj.Parts.Remove(findPart);
+                                                            foreach (Part findPart in dwgObj.Parts.Where(n => n.ID_element == idChanged && n.UseInTheBOM).ToList())
+                                                                dwgObj.Parts.Remove(findPart);
                                                             continue;
                                                         }
 
                                                         // The part is recreated rather than edited so a
                                                         // replaced id takes the new part's data, while
                                                         // UseInTheBOM and Comment carry over from the old
-                                                        // one.
-                                                        if (dwgObj.Parts.Where(n => n.ID_element == idChanged).Any())
+                                                        // one. The cell holds the sum of all the part's
+                                                        // entries in the table, so the new part replaces
+                                                        // all of them.
+                                                        if (dwgObj.Parts.Where(n => n.ID_element == idChanged && n.UseInTheBOM).Any())
                                                         {
-                                                            Part findPart = dwgObj.Parts.Where(n => n.ID_element == idChanged).First();
+                                                            Part findPart = dwgObj.Parts.Where(n => n.ID_element == idChanged && n.UseInTheBOM).First();
                                                             Part newPart = FactoryDB.CreatePart(row.Field<string>("item_name"), number, findPart.UseInTheBOM, findPart.Comment);
-                                                            dwgObj.Parts.Remove(findPart);
+                                                            foreach (Part oldPart in dwgObj.Parts.Where(n => n.ID_element == idChanged && n.UseInTheBOM).ToList())
+                                                                dwgObj.Parts.Remove(oldPart);
                                                             dwgObj.Parts.Add(newPart);
                                                             continue;
                                                         }
