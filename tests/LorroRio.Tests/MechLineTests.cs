@@ -34,5 +34,10 @@ public class MechLineTests : IDisposable
         {
             Assert.True(document.PageCount >= 5);
         }
+
+        File.Delete(Path.Combine(start.resources, "Расчет.pdf"));
+        vm.Opts_Step = 0; // a zero step in the sags table's range: its start span alone
+        vm.RunCalculation.Execute(null);
+        Assert.True(File.Exists(Path.Combine(start.resources, "Расчет.pdf")));
     }
 }

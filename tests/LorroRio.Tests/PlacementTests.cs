@@ -73,6 +73,10 @@ public class PlacementTests : IDisposable
         var vm = new AutomaticPlacementViewModel { Variants = AutomaticPlacementViewModel.GetDefaultVariants(), SelectedVariantName = "2" };
         vm.CadFacade = start.cad;
         vm.Save = () => saved = true;
+        vm.SelectedVariantName = "6"; // no such variant: reported, nothing placed
+        vm.OkCommand.Execute(null);
+        Assert.Null(vm.DialogResult);
+        vm.SelectedVariantName = "2";
         PlacementVariant variant = vm.SelectedVariant;
         variant.IntermediatePole.Name = variant.AngularIntermediatePole.Name = variant.AngularAnchorPole.Name = variant.AnchorPole.Name = "П1";
 

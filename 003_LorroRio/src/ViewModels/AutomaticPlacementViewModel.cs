@@ -48,8 +48,8 @@ namespace LorroRio.ViewModels
         {
             get
             {
-                // Returns null when no variant has the stored name; the OK command would then
-                // throw.
+                // Returns null when no variant has the stored name; the OK command then reports the
+                // name as unknown.
                 return variants.FirstOrDefault(e => e.Name.Equals(selectedVariantName));
             }
             set
@@ -69,6 +69,12 @@ namespace LorroRio.ViewModels
                        (okCommand = new RelayCommand(
                                               obj =>
                                               {
+                                                  if (SelectedVariant == null)
+                                                  {
+                                                      System.Windows.MessageBox.Show(string.Format(Res_Strings.err_UnknownDwgobject, SelectedVariantName));
+                                                      return;
+                                                  }
+
                                                   // Each pole in turn must resolve to a known drawing
                                                   // object; the first unresolved one is reported and
                                                   // nothing is placed.

@@ -173,15 +173,13 @@ namespace LorroRio.ViewModels
 		public virtual event PropertyChangedEventHandler PropertyChanged;
 		protected virtual void OnPropertyChanged(string prop)
 		{
-			// Changed is raised only when PropertyChanged has a subscriber, so property edits on
-			// an unbound object do not signal Changed.
 			if (PropertyChanged != null)
 			{
-				// Every property notification also raises Changed, so a setter that announces
-				// three names fires Changed three times.
 				PropertyChanged(this, new PropertyChangedEventArgs(prop));
-				OnChanged();
 			}
+			// Every property notification also raises Changed, also on an unbound object, so a
+			// setter that announces three names fires Changed three times.
+			OnChanged();
 		}
 
 		/// <summary>

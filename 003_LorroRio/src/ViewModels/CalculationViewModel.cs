@@ -105,6 +105,10 @@ namespace LorroRio.ViewModels
                 // drawing; selectedPole must already be set, so the pole must be assigned before
                 // the depth.
                 IntermediatePole pole = FactoryDB.CreateIntermediatePole(selectedPole, selectedDepth);
+                // A pair missing from the database (a stored depth no longer there) leaves the
+                // drawing as it was.
+                if (pole == null)
+                    return;
                 // Drawing scale is 20 px per metre with ground level at y = 300, the same
                 // constants ConductorMechViewModel uses. For example, H = 9.5 m gives an offset of
                 // 300 - 190 = 110 px.
@@ -1081,6 +1085,7 @@ namespace LorroRio.ViewModels
                     // .pdf.
                     proc.StartInfo.FileName = file_path;
                     proc.Start();
+                    proc.Dispose();
                 }
                 catch (Exception exc)
                 {
@@ -1121,9 +1126,9 @@ namespace LorroRio.ViewModels
         {
             // Only whole steps are counted, so the range never runs past spanMax: 20..71 by 2 ends
             // at 70. The small tolerance keeps a whole step that floating-point division leaves
-            // just under an integer. If spanMax < spanMin, count is 0 or less and the list is
-            // empty.
-            int count = (int)Math.Floor((spanMax - spanMin) / spanStep + 1e-9) + 1;
+            // just under an integer. A zero step takes no step: the list is spanMin alone. If
+            // spanMax < spanMin, count is 0 or less and the list is empty.
+            int count = spanStep > 0 ? (int)Math.Floor((spanMax - spanMin) / spanStep + 1e-9) + 1 : 1;
             List<double> list = new List<double>();
             for (int i = 0; i < count; i++)
             {

@@ -224,8 +224,8 @@ namespace LorroRio.ViewModels
         }
 
         /// <summary>
-        /// Constructor for a service branch. The _span argument is ignored and the span is always
-        /// 25. Branches are always 400 V, on feeder 0, at 6 m.
+        /// Constructor for a service branch with the given span. Branches are always 400 V, on
+        /// feeder 0, at 6 m.
         /// </summary>
         public ConductorMechViewModel(string _name, double _span)
         {
@@ -235,7 +235,7 @@ namespace LorroRio.ViewModels
             X = 0;
             Voltage = 400;
             feederNumber = 0;
-            span = 25;
+            span = _span;
         }
 
         /// <summary>

@@ -51,10 +51,11 @@ namespace LorroRio.ViewModels
             get { return length_dwg; }
             set
             {
-                // Unlike Length_redef, this does not raise CalculationText, so a bound formula
-                // display is not refreshed when only the drawn length changes.
+                // Like Length_redef, this raises CalculationText, so a bound formula display is
+                // refreshed when only the drawn length changes.
                 length_dwg = value;
                 OnPropertyChanged("Length_dwg");
+                OnPropertyChanged("CalculationText");
             }
         }
         /// <summary>

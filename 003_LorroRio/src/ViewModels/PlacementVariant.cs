@@ -122,6 +122,8 @@ namespace LorroRio.ViewModels
             {
                 maxSpanAngularInt = value; 
                 OnPropertyChanged("MaxSpanAngularInt");
+                // MaxSpanInt's validation compares against this span.
+                OnPropertyChanged("MaxSpanInt");
             }
         }
 
@@ -133,6 +135,8 @@ namespace LorroRio.ViewModels
             {
                 maxSpanAnc = value;
                 OnPropertyChanged("MaxSpanAnc");
+                // MaxSpanInt's validation compares against this span.
+                OnPropertyChanged("MaxSpanInt");
             }
 
         }
@@ -188,7 +192,8 @@ namespace LorroRio.ViewModels
         }
 
         /// <summary>
-        /// Also notifies MinAngularIntermediateAngle, which is derived from this value.
+        /// Also notifies MinAngularIntermediateAngle, which is derived from this value, and the
+        /// neighbouring band, whose validation compares against it.
         /// </summary>
         public double MaxIntermediateAngle
         {
@@ -199,11 +204,13 @@ namespace LorroRio.ViewModels
                 OnPropertyChanged("MaxIntermediateAngle");
 
                 OnPropertyChanged("MinAngularIntermediateAngle");
+                OnPropertyChanged("MaxAngularIntermediateAngle");
             }
         }
 
         /// <summary>
-        /// Also notifies MinAngularAnchorAngle, which is derived from this value.
+        /// Also notifies MinAngularAnchorAngle, which is derived from this value, and the
+        /// neighbouring bands, whose validation compares against it.
         /// </summary>
         public double MaxAngularIntermediateAngle
         {
@@ -214,6 +221,8 @@ namespace LorroRio.ViewModels
                 OnPropertyChanged("MaxAngularIntermediateAngle");
 
                 OnPropertyChanged("MinAngularAnchorAngle");
+                OnPropertyChanged("MaxIntermediateAngle");
+                OnPropertyChanged("MaxAngularAnchorAngle");
             }
         }
 
@@ -224,6 +233,8 @@ namespace LorroRio.ViewModels
             {
                 maxAngularAnchorAngle = value; 
                 OnPropertyChanged("MaxAngularAnchorAngle");
+                // The angular intermediate band's validation compares against this angle.
+                OnPropertyChanged("MaxAngularIntermediateAngle");
             }
         }
 
@@ -307,9 +318,9 @@ namespace LorroRio.ViewModels
 
 
         /// <summary>
-        /// Defaults form a valid ordered band set 0 &lt; 30 &lt; 90. The five pole slots and the
-        /// three span fields are left at null and 0. MaxSpanInt at 0 fails its positive check until
-        /// set.
+        /// Defaults form a valid ordered band set 0 &lt; 30 &lt; 90. The five pole slots start
+        /// empty, ready for a pick, and the three span fields at 0. MaxSpanInt at 0 fails its
+        /// positive check until set.
         /// </summary>
         public PlacementVariant()
         {
@@ -330,15 +341,21 @@ namespace LorroRio.ViewModels
             DrawDimensions = true;
             DimLineDistance = 0;
 
+            IntermediatePole = new SelectedPole();
+            AngularIntermediatePole = new SelectedPole();
+            AngularAnchorPole = new SelectedPole();
+            AnchorPole = new SelectedPole();
+            DeadEndPole = new SelectedPole();
+
         }
 
 
         private RelayCommand selectIntermediatePole;
 
         /// <summary>
-        /// The pick is written into the existing IntermediatePole, not a new instance. A null slot
-        /// throws here once the dialog returns OK. The other four select commands follow the same
-        /// pattern.
+        /// The pick is written into the existing IntermediatePole, not a new instance; the
+        /// constructor gives each slot one. The dialog is disposed once closed. The other four
+        /// select commands follow the same pattern.
         /// </summary>
         public RelayCommand SelectIntermediatePole
         { 
@@ -348,13 +365,12 @@ namespace LorroRio.ViewModels
                        (selectIntermediatePole = new RelayCommand(obj =>
                        {
 
-                            var form = new Form9_SelectPole();
-
-                            if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                           {
-                               IntermediatePole.Name = form.SelectedPole;
-                               IntermediatePole.TakenFromUserDB = form.TakenFromUserDB;
-                           }
+                           using (var form = new Form9_SelectPole())
+                               if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                               {
+                                   IntermediatePole.Name = form.SelectedPole;
+                                   IntermediatePole.TakenFromUserDB = form.TakenFromUserDB;
+                               }
                        })); 
             }
         }
@@ -369,13 +385,12 @@ namespace LorroRio.ViewModels
                        (selectAngularIntermediatePole = new RelayCommand(obj =>
                        {
 
-                           var form = new Form9_SelectPole();
-
-                           if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                           {
-                               AngularIntermediatePole.Name = form.SelectedPole;
-                               AngularIntermediatePole.TakenFromUserDB = form.TakenFromUserDB;
-                           }
+                           using (var form = new Form9_SelectPole())
+                               if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                               {
+                                   AngularIntermediatePole.Name = form.SelectedPole;
+                                   AngularIntermediatePole.TakenFromUserDB = form.TakenFromUserDB;
+                               }
                        }));
             }
         }
@@ -390,13 +405,12 @@ namespace LorroRio.ViewModels
                        (selectAngularAnchorPole = new RelayCommand(obj =>
                        {
 
-                           var form = new Form9_SelectPole();
-
-                           if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                           {
-                               AngularAnchorPole.Name = form.SelectedPole;
-                               AngularAnchorPole.TakenFromUserDB = form.TakenFromUserDB;
-                           }
+                           using (var form = new Form9_SelectPole())
+                               if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                               {
+                                   AngularAnchorPole.Name = form.SelectedPole;
+                                   AngularAnchorPole.TakenFromUserDB = form.TakenFromUserDB;
+                               }
                        }));
             }
         }
@@ -411,13 +425,12 @@ namespace LorroRio.ViewModels
                        (selectAnchorPole = new RelayCommand(obj =>
                        {
 
-                           var form = new Form9_SelectPole();
-
-                           if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                           {
-                               AnchorPole.Name = form.SelectedPole;
-                               AnchorPole.TakenFromUserDB = form.TakenFromUserDB;
-                           }
+                           using (var form = new Form9_SelectPole())
+                               if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                               {
+                                   AnchorPole.Name = form.SelectedPole;
+                                   AnchorPole.TakenFromUserDB = form.TakenFromUserDB;
+                               }
                        }));
             }
         }
@@ -432,13 +445,12 @@ namespace LorroRio.ViewModels
                        (selectDeadEndPole = new RelayCommand(obj =>
                        {
 
-                           var form = new Form9_SelectPole();
-
-                           if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                           {
-                               DeadEndPole.Name = form.SelectedPole;
-                               DeadEndPole.TakenFromUserDB = form.TakenFromUserDB;
-                           }
+                           using (var form = new Form9_SelectPole())
+                               if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                               {
+                                   DeadEndPole.Name = form.SelectedPole;
+                                   DeadEndPole.TakenFromUserDB = form.TakenFromUserDB;
+                               }
                        }));
             }
         }

@@ -179,22 +179,21 @@ namespace LorroRio.ViewModels
                 return changeBlock ?? (changeBlock = new RelayCommand(obj =>
                 {
 
-                    Form_ChangeDrawingSymbol form = new Form_ChangeDrawingSymbol(cadFacade.GetBlockNames());
+                    using (Form_ChangeDrawingSymbol form = new Form_ChangeDrawingSymbol(cadFacade.GetBlockNames()))
+                        if (form.ShowDialog() == DialogResult.OK)
+                        {
 
-                    if (form.ShowDialog() == DialogResult.OK)
-                    {
+                            string blockName = form.BlockName;
 
-                        string blockName = form.BlockName;
-
-                        // The replace returns a new handle, which must be stored before OnChanged
-                        // so later lookups find the new block.
-                        this.Handle = cadFacade.ReplaceBlockRefepence(blockName, this.Handle);
-                        this.BlockName = blockName;
+                            // The replace returns a new handle, which must be stored before OnChanged
+                            // so later lookups find the new block.
+                            this.Handle = cadFacade.ReplaceBlockRefepence(blockName, this.Handle);
+                            this.BlockName = blockName;
 
 
-                        this.OnChanged();
+                            this.OnChanged();
 
-                    }
+                        }
 
                 }));
             }

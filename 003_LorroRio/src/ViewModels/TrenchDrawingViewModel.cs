@@ -326,6 +326,7 @@ namespace LorroRio.ViewModels
                         web1.Navigate(System.IO.Path.Combine(resourcesFolder, "slopes.html"));
 
                         f.ShowDialog();
+                        f.Dispose();
                     }));
             }
         }

@@ -147,8 +147,8 @@ namespace LorroRio.ViewModels
 
         #region [ Validate ]
         /// <summary>
-        /// Returns the first problem found or an empty string. Weight is not checked here, only in
-        /// the per-cell validation.
+        /// Returns the first problem found or an empty string. Weight is checked by the part's own
+        /// per-cell validation.
         /// </summary>
         private string ValidateUserParts()
         {
@@ -163,6 +163,10 @@ namespace LorroRio.ViewModels
                 if (String.IsNullOrEmpty(userPart.Unit))
                 {
                     return String.Format(Res_Strings.valueCannotBeEmpty, Res_Strings.sp_unit);
+                }
+                if (!String.IsNullOrEmpty(userPart["Weight"]))
+                {
+                    return userPart["Weight"];
                 }
                 // Comparison is case-sensitive; two empty IDs never reach here because the empty
                 // check returns first. This is quadratic in the row count, bounded by the

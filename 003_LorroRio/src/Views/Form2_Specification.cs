@@ -24,6 +24,8 @@ namespace LorroRio.Views
         private string headerName = string.Empty;
         private readonly BillOfMaterials bom;
         private readonly ICadFacade cadFacade;
+        // One bold font for the section rows of every rebuild, disposed with the form.
+        private Font boldFont;
 
         private System.ComponentModel.IContainer components = null;
         private DataGridView dataGridView1;
@@ -110,7 +112,7 @@ namespace LorroRio.Views
                 dataGridViewRow.Cells[1].Value = section.Name;
                 // Only top-level section names are bold. Subsection rows share the grey colours
                 // but keep the normal font.
-                dataGridViewRow.Cells[1].Style.Font = new Font(this.Font, FontStyle.Bold);
+                dataGridViewRow.Cells[1].Style.Font = this.boldFont ?? (this.boldFont = new Font(this.Font, FontStyle.Bold));
                 this.dataGridView1.Rows.Add(dataGridViewRow);
                 // Each part's dictionary value is its position text, which fills the first column.
                 // Parts are sorted by ID_element.
@@ -269,6 +271,10 @@ namespace LorroRio.Views
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                this.boldFont?.Dispose();
             }
             base.Dispose(disposing);
         }
