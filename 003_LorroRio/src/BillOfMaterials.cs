@@ -7,9 +7,6 @@ using System.Linq;
 using LorroRio.ViewModels;
 using QuaraVel.Application.Resources;
 using QuaraVel.Core.Entities;
-using QuaraVel.Core.Repositories.Enums;
-using QuaraVel.Infrastructure.DataSet.Generated.Query;
-using QuaraVel.Infrastructure.DataSet.RelComps;
 
 namespace LorroRio
 {

@@ -8,7 +8,6 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using Ap = DocumentFormat.OpenXml.ExtendedProperties;
 using Vt = DocumentFormat.OpenXml.VariantTypes;
 using System.Data;
-using BillOfMaterials = QuaraVel.Core.Entities.BillOfMaterials;
 using System.IO;
 using QuaraVel.Core.Entities;
 using System.Windows;

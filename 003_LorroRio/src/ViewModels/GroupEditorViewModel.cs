@@ -9,7 +9,6 @@ using QuaraVel.Application.Resources;
 using QuaraVel.Core.Entities;
 using QuaraVel.Core.Repositories;
 using LorroRio.Views;
-using IOLib;
 using System.Globalization;
 using System.IO;
 using System.Diagnostics;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using QuaraVel.Infrastructure.DataSet.DbContext;
 using QuaraVel.Core.Repositories;
 using System.Windows;
-using MD.MechPlugins;
 using System.Windows.Forms;
 
 namespace LorroRio.ViewModels

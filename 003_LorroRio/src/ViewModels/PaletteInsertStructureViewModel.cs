@@ -1,8 +1,6 @@
 using System;
 using QuaraVel.Application.Resources;
 using QuaraVel.Core.Repositories;
-using LorroRio.Database;
-using LorroRio.Properties;
 using System.Windows;
 using System.Diagnostics;
 

@@ -9,7 +9,6 @@ using QuaraVel.Core.Repositories;
 using System.Xml.Linq;
 using System.Globalization;
 using System.Windows;
-using MD.MechPlugins;
 using System.Windows.Forms;
 using System.Windows.Media;
 using System.Drawing;

@@ -2,7 +2,6 @@ using System.Data.SqlClient;
 using QuaraVel.Infrastructure.DataSet.DbContext;
 using QuaraVel.Core.Repositories;
 using System.Windows;
-using MD.MechPlugins;
 
 namespace LorroRio.ViewModels
 {

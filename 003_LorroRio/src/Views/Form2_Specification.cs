@@ -5,11 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
-using QuaraVel.Core.Data;
 using QuaraVel.Core.Entities;
 using QuaraVel.Application.Resources;
-using QuaraVel.Application.Documentation.Constructor;
-using Section = QuaraVel.Application.Documentation.Constructor.Section;
 
 namespace LorroRio.Views
 {
