@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
 # Starts the local MariaDB if it is not running (no systemd needed) and (re)creates the `lep`
-# catalogue from 007_QuaraVelInfrastructureDataSet/sql/schema.sql and seed.sql, with user lep/lep.
+# catalogue from QuaraVel.Infrastructure.DataSet/sql/schema.sql and seed.sql, with user lep/lep.
 # Run as root. Connection string for the tests:
 #   server=127.0.0.1;port=3306;database=lep;uid=lep;pwd=lep;charset=utf8mb4;SslMode=None
 set -euo pipefail
 cd "$(dirname "$0")/.."
-SQL=007_QuaraVelInfrastructureDataSet/sql
+SQL=QuaraVel.Infrastructure.DataSet/sql
 
 answers() { mariadb-admin --protocol=socket -uroot ping >/dev/null 2>&1; }
 
