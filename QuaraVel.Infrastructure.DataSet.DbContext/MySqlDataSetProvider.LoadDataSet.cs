@@ -28,31 +28,31 @@ namespace QuaraVel.Infrastructure.DataSet.DbContext
             var connection = new MySql.Data.MySqlClient.MySqlConnection(_builder.ConnectionString);
             // These literals are spliced into the SQL text with string.Format, so each one must
             // stay a complete parenthesised list.
-            var ufa = "(56756756567)";
-            var nf =  "(8,71,87,110)";
-            var ofhg = "('эээ7')";
-            var sa = "('эээ7')";
+            var excludedGroups = "(56756756567)";
+            var excludedProjects =  "(8,71,87,110)";
+            var excludedOriginFactories = "('эээ7')";
+            var excludedDwgobjects = "('эээ7')";
 
             taBlocks = new MySql.Data.MySqlClient.MySqlDataAdapter(
                 "SELECT * FROM blocks;", connection);
             taGroupsOfElements = new MySql.Data.MySqlClient.MySqlDataAdapter(
-               string.Format("SELECT * from groups_of_elements WHERE id_group not in {0} and id_parent_group not in {0};",ufa), connection);
-            taSspecificationHeadings = new MySql.Data.MySqlClient.MySqlDataAdapter(
+               string.Format("SELECT * from groups_of_elements WHERE id_group not in {0} and id_parent_group not in {0};",excludedGroups), connection);
+            taSpecificationHeadings = new MySql.Data.MySqlClient.MySqlDataAdapter(
                 "SELECT * FROM specification_headings;", connection);
             taTypesOfDwgobjects = new MySql.Data.MySqlClient.MySqlDataAdapter(
                 "SELECT * FROM types_of_dwgobjects;", connection);
             // Elements are dropped both for the excluded group ids and for any group whose parent
             // is one of those ids; only one level of nesting is covered.
             taElements = new MySql.Data.MySqlClient.MySqlDataAdapter(
-            string.Format("SELECT * from elements WHERE id_group not in {0} and id_group not in (SELECT id_group from groups_of_elements WHERE id_parent_group in {0}) and originFactory not in {1};",ufa,ofhg), connection);
+            string.Format("SELECT * from elements WHERE id_group not in {0} and id_group not in (SELECT id_group from groups_of_elements WHERE id_parent_group in {0}) and originFactory not in {1};",excludedGroups,excludedOriginFactories), connection);
             taStandardProjects = new MySql.Data.MySqlClient.MySqlDataAdapter(
-                string.Format("SELECT * from standard_projects WHERE id not in {0};",nf), connection);
+                string.Format("SELECT * from standard_projects WHERE id not in {0};",excludedProjects), connection);
             taDwgobjects = new MySql.Data.MySqlClient.MySqlDataAdapter(
-            string.Format("SELECT * from dwgobjects WHERE id_standard_project not in {0} and `id` not in {1};",nf,sa), connection);
+            string.Format("SELECT * from dwgobjects WHERE id_standard_project not in {0} and `id` not in {1};",excludedProjects,excludedDwgobjects), connection);
             // Link rows are filtered with the same project and id lists as dwgobjects, so both
             // tables load a matching set.
             taDwgobjectsElements = new MySql.Data.MySqlClient.MySqlDataAdapter(
-            string.Format("SELECT * from dwgobjects_elements WHERE `id_dwgobject` in (SELECT id from `dwgobjects` WHERE id_standard_project not in {0}) and `id_dwgobject` not in {1};",nf,sa), connection);
+            string.Format("SELECT * from dwgobjects_elements WHERE `id_dwgobject` in (SELECT id from `dwgobjects` WHERE id_standard_project not in {0}) and `id_dwgobject` not in {1};",excludedProjects,excludedDwgobjects), connection);
             taDwgobjectsLinks = new MySql.Data.MySqlClient.MySqlDataAdapter(
             "SELECT * FROM `dwgobjects_links`;", connection);
             taConductors = new MySql.Data.MySqlClient.MySqlDataAdapter(
@@ -86,7 +86,7 @@ namespace QuaraVel.Infrastructure.DataSet.DbContext
             // connection on each call.
             taBlocks.Fill(ds, ds.blocks.TableName);
             taGroupsOfElements.Fill(ds, ds.groups_of_elements.TableName);
-            taSspecificationHeadings.Fill(ds, ds.specification_headings.TableName);
+            taSpecificationHeadings.Fill(ds, ds.specification_headings.TableName);
             taTypesOfDwgobjects.Fill(ds, ds.types_of_dwgobjects.TableName);
             taElements.Fill(ds, ds.elements.TableName);
             taStandardProjects.Fill(ds, ds.standard_projects.TableName);

@@ -30,7 +30,7 @@ namespace QuaraVel.Infrastructure.DataSet.DbContext
 
         private MySqlDataAdapter taElements;
 
-        private MySqlDataAdapter taSspecificationHeadings;
+        private MySqlDataAdapter taSpecificationHeadings;
 
         private MySqlDataAdapter taTypesOfDwgobjects;
 
