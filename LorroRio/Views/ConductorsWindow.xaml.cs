@@ -8,11 +8,11 @@ namespace LorroRio.Views
     /// </summary>
     public partial class ConductorsWindow : Window
     {
-        public ConductorsWindow(object veiwModel)
+        public ConductorsWindow(object viewModel)
         {
             this.InitializeComponent();
             ViewBindings.Prepare(this);
-            this.DataContext = veiwModel;
+            this.DataContext = viewModel;
         }
 
         private void Scroll_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
