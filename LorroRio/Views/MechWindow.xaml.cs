@@ -86,7 +86,7 @@ namespace LorroRio.Views
         /// <summary>
         /// Semicolons separate several values, so repeated separators are not blocked here.
         /// </summary>
-        private void Tb_PreviewTextInput_PositiveNumbersAndSemicilons(object sender, TextCompositionEventArgs e)
+        private void Tb_PreviewTextInput_PositiveNumbersAndSemicolons(object sender, TextCompositionEventArgs e)
         {
             if (!char.IsDigit(e.Text, 0) && e.Text != decimalSeparator && e.Text != ";")
             {
