@@ -36,8 +36,8 @@ namespace LorroRio.Views
             // A new view model and palette are built on each Load, and the selection handlers are
             // attached to that instance.
             var viewModel = new PaletteInsertStructureViewModel(true);
-            PaletteInsertStructure usc = new PaletteInsertStructure(viewModel);
-            this.elementHost1.Child = usc;
+            PaletteInsertStructure palette = new PaletteInsertStructure(viewModel);
+            this.elementHost1.Child = palette;
             viewModel.DwgObjectSelected += StructureSelected;
             viewModel.UserDwgObjectSelected += UserStructureSelected;
         }
