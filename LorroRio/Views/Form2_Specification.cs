@@ -131,28 +131,28 @@ namespace LorroRio.Views
                         keyValuePair.Key.Comment
                     });
                 }
-                foreach (Section section2 in section.Headers.OrderBy(n => n.Order))
+                foreach (Section subsection in section.Headers.OrderBy(n => n.Order))
                 {
-                    DataGridViewRow dataGridViewRow2 = new DataGridViewRow();
-                    dataGridViewRow2.CreateCells(this.dataGridView1);
-                    dataGridViewRow2.DefaultCellStyle.BackColor = Color.LightGray;
-                    dataGridViewRow2.DefaultCellStyle.ForeColor = Color.Black;
-                    dataGridViewRow2.Cells[0].Value = section2.Number;
-                    dataGridViewRow2.Cells[1].Value = section2.Name;
-                    this.dataGridView1.Rows.Add(dataGridViewRow2);
-                    foreach (KeyValuePair<Part, string> keyValuePair2 in section2.Parts.OrderBy(n => n.Key.ID_element))
+                    DataGridViewRow subsectionRow = new DataGridViewRow();
+                    subsectionRow.CreateCells(this.dataGridView1);
+                    subsectionRow.DefaultCellStyle.BackColor = Color.LightGray;
+                    subsectionRow.DefaultCellStyle.ForeColor = Color.Black;
+                    subsectionRow.Cells[0].Value = subsection.Number;
+                    subsectionRow.Cells[1].Value = subsection.Name;
+                    this.dataGridView1.Rows.Add(subsectionRow);
+                    foreach (KeyValuePair<Part, string> keyValuePair in subsection.Parts.OrderBy(n => n.Key.ID_element))
                     {
                         this.dataGridView1.Rows.Add(new object[]
                         {
-                            keyValuePair2.Value,
-                            keyValuePair2.Key.LongName,
-                            keyValuePair2.Key.ID_element,
-                            keyValuePair2.Key.Code,
-                            keyValuePair2.Key.Supplier,
-                            keyValuePair2.Key.Unit,
-                            keyValuePair2.Key.QuantityToString,
-                            keyValuePair2.Key.WeightToString,
-                            keyValuePair2.Key.Comment
+                            keyValuePair.Value,
+                            keyValuePair.Key.LongName,
+                            keyValuePair.Key.ID_element,
+                            keyValuePair.Key.Code,
+                            keyValuePair.Key.Supplier,
+                            keyValuePair.Key.Unit,
+                            keyValuePair.Key.QuantityToString,
+                            keyValuePair.Key.WeightToString,
+                            keyValuePair.Key.Comment
                         });
                     }
                 }
