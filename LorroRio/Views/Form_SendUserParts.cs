@@ -42,7 +42,7 @@ namespace LorroRio.Views
                 ReadOnly = true,
                 Text = preferencesRepository.GetPreferences().Email
             };
-            var label1 = new Label { Text = "E-mail:", Dock = DockStyle.Left, Width = 50, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            var emailLabel = new Label { Text = "E-mail:", Dock = DockStyle.Left, Width = 50, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
 
             this.btn_Send = new Button { Text = "Отправить", Dock = DockStyle.Right, Width = 90 };
             this.btn_Send.Click += this.Btn_Send_Click;
@@ -50,7 +50,7 @@ namespace LorroRio.Views
 
             var panel = new Panel { Dock = DockStyle.Bottom, Height = 28 };
             panel.Controls.Add(this.textBox_Email);
-            panel.Controls.Add(label1);
+            panel.Controls.Add(emailLabel);
             panel.Controls.Add(this.btn_Send);
             panel.Controls.Add(this.btn_Cancel);
 
