@@ -31,7 +31,7 @@ namespace Mech
             // wind regions as ice regions.
             int numOfCols = numOfColsFor1Reg * numOfColsFor1Reg; ///количество колонок в таблице расчетных пролетов для основной таблицы
 
-            pdf.WriteHeader("Таблица расчетных пролетов", pr);
+            pdf.WriteHeader("Таблица расчетных пролетов", 2);
             pdf.WriteLn("");
 
             Table resultTable = pdf.document.LastSection.AddTable();
@@ -174,11 +174,11 @@ namespace Mech
                 pdf.document.AddSection().PageSetup.Orientation = Orientation.Landscape;
                 if (writeSags)
                 {
-                    pdf.WriteHeader("Таблица тяжений и стрел провеса в установившемся режиме", pr);
+                    pdf.WriteHeader("Таблица тяжений и стрел провеса в установившемся режиме", 2);
                 }
                 else
                 {
-                    pdf.WriteHeader("Таблица тяжений в установившемся режиме", pr);
+                    pdf.WriteHeader("Таблица тяжений в установившемся режиме", 2);
                 }
 
                 pdf.WriteLn(cond.Name);
