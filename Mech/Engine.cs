@@ -14,7 +14,7 @@ namespace Mech
         /// <summary>
         /// количество знаков после запятой при округлении
         /// </summary>
-        private const int pr = 2;
+        private const int Precision = 2;
         
         /// <summary>
         /// метод для расчета пролетов, габаритного и ветрового, и генерации таблицы в PDF для текущей опоры
@@ -187,7 +187,7 @@ namespace Mech
                 pdf.WriteLn($"Высота подвески:\t{cond.H} м");
                 if (useAverageSpan)
                 {
-                    pdf.WriteLn($"Приведенный пролет:\t{Math.Round(averSpan, pr)} м");
+                    pdf.WriteLn($"Приведенный пролет:\t{Math.Round(averSpan, Precision)} м");
                 }
 
                 pdf.WriteLn("Максимальное (нормативное) тяжение проводника:");
@@ -309,7 +309,7 @@ namespace Mech
                 pdf.WriteLn($"γ_[nw] = {nw} - Коэффициент надежности по ответственности (для расчета ветровой нагрузки)(ПУЭ 2.4.11/2.5.54)");
                 pdf.WriteLn($"γ_[nг] = {nг} - Коэффициент надежности по ответственности (для расчета гололедной нагрузки)(ПУЭ 2.4.11/2.5.55)");
                 pdf.WriteLn($"H_[0] = {H0} м - Отметка ниже поверхности земли, где находится расчетное сечение стойки и действует максимальный изгибающий момент (Крюков, Новгородцев, стр. 130)");
-                pdf.WriteLn($"\nM_[1] = g∙G_[1]∙f_[1] = {Math.Round(env.g, pr)}∙{pole.G1}∙{pole.f1} = {Math.Round(M_1, pr)} Н∙м - Момент от веса надземной части стойки на её прогибе");
+                pdf.WriteLn($"\nM_[1] = g∙G_[1]∙f_[1] = {Math.Round(env.g, Precision)}∙{pole.G1}∙{pole.f1} = {Math.Round(M_1, Precision)} Н∙м - Момент от веса надземной части стойки на её прогибе");
                 pdf.WriteLn("M_[2] = Σ(g∙m∙F) =");
             }
 
@@ -324,23 +324,23 @@ namespace Mech
                 {
                     if (fitting == variant.Fittings.First())
                     {
-                        pdf.Write($" {Math.Round(env.g, pr)}∙{fitting.Mass}∙{Math.Round(shoulder, pr)} ");
+                        pdf.Write($" {Math.Round(env.g, Precision)}∙{fitting.Mass}∙{Math.Round(shoulder, Precision)} ");
                     }
                     else
                     {
-                        pdf.Write($"+ {Math.Round(env.g, pr)}∙{fitting.Mass}∙{Math.Round(shoulder, pr)} ");
+                        pdf.Write($"+ {Math.Round(env.g, Precision)}∙{fitting.Mass}∙{Math.Round(shoulder, Precision)} ");
                     }
                 }                               
             }
             if (writeToPDF)
             {
-                pdf.Write($"= {Math.Round(M_2, pr)} Н∙м - Момент от веса таверс и арматуры на прогибе опоры");
+                pdf.Write($"= {Math.Round(M_2, Precision)} Н∙м - Момент от веса таверс и арматуры на прогибе опоры");
             }
 
             var M_g = gamma_fвес2 * (M_1 + M_2);
             if (writeToPDF)
             {
-                pdf.WriteLn($"M_[g] = γ_[fвес2]∙(M_[1] + M_[2]) = {gamma_fвес2}∙({Math.Round(M_1, pr)}+{Math.Round(M_2, pr)}) = {Math.Round(M_g, pr)} Н∙м - " +
+                pdf.WriteLn($"M_[g] = γ_[fвес2]∙(M_[1] + M_[2]) = {gamma_fвес2}∙({Math.Round(M_1, Precision)}+{Math.Round(M_2, Precision)}) = {Math.Round(M_g, Precision)} Н∙м - " +
                             $"Суммарный момент от веса стойки, таверс и арматуры на прогибе опоры");
             }
 
@@ -377,18 +377,18 @@ namespace Mech
                 if (writeToPDF)
                 {
                     pdf.WriteLn($"\nПровод {branch.Name}, L={branch.Span} м:");
-                    pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, pr)}∙{Math.Round(branch.S * 1000000, pr)} = {Math.Round(state.T, pr)} Н - Тяжение в рассматриваемом режиме без учета редукции");
-                    pdf.WriteLn($"F = {Math.Round(branch_shoulder, pr)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, pr)}∙{Math.Round(branch.S * 1000000, pr)} = {Math.Round(T_redT, pr)} Н " +
+                    pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
+                    pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
-                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, pr)}∙({Math.Round(branch.H, pr)} + {H0})∙1,3 = {Math.Round(M_b_Val, pr)} Н∙м - " +
+                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                            $"Момент от тяжения провода {branch.Name}, действующий на стойку");
                 }
             }
 
             if (writeToPDF)
             {
-                pdf.WriteLn($"\nΣM_[b] = {Math.Round(M_bVal, pr)} Н∙м - Суммарный момент от тяжения проводов ответвления к вводу, воспринимаемый опорой");
+                pdf.WriteLn($"\nΣM_[b] = {Math.Round(M_bVal, Precision)} Н∙м - Суммарный момент от тяжения проводов ответвления к вводу, воспринимаемый опорой");
             }
 
             var Qs = env.k_w * env.W0 * pole.Cx0 * pole.A;
@@ -400,8 +400,8 @@ namespace Mech
                 pdf.WriteHeader("Момент от ветровой нагрузки на стойку:", 3);
                 pdf.WriteLn($"Q_[нс1] = k_[w]∙W_[0]∙C_[x0]∙A = {env.k_w}∙{env.W0}∙{pole.Cx0}∙{pole.A} = {Qs} Н - Нормативная средняя составляющая ветровой нагрузки на опору (ПУЭ 2.5.59)");
                 pdf.WriteLn($"Q_[нп1] = β∙Q_[нс1] = {pole.β}∙{Qs} = {Qp} Н - Нормативная пульсационная составляющая ветровой нагрузки (ПУЭ 2.5.60)");
-                pdf.WriteLn($"Q_[w01] = (Q_[нс1] + Q_[нп1])∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = ({Qs}+{Qp})∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(Q0, pr)} Н - Расчетная ветровая нагрузка на конструкцию опоры (ПУЭ 2.5.63)");
-                pdf.WriteLn($"M_[01] = Q_[w01]∙(H + H_[0])/2 = {Math.Round(Q0, pr)}∙({pole.H} + {H0})/2 = {Math.Round(M_01, pr)} Н∙м - Момент от ветровой нагрузки на стойку");
+                pdf.WriteLn($"Q_[w01] = (Q_[нс1] + Q_[нп1])∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = ({Qs}+{Qp})∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(Q0, Precision)} Н - Расчетная ветровая нагрузка на конструкцию опоры (ПУЭ 2.5.63)");
+                pdf.WriteLn($"M_[01] = Q_[w01]∙(H + H_[0])/2 = {Math.Round(Q0, Precision)}∙({pole.H} + {H0})/2 = {Math.Round(M_01, Precision)} Н∙м - Момент от ветровой нагрузки на стойку");
             }
 
             var M_wsigmaVal = 0d;
@@ -450,8 +450,8 @@ namespace Mech
             if (writeToPDF)
             {
                 pdf.WriteLn("\nИтерационно увеличиваем пролет до тех пор пока момент от нагрузок не будет приближенно равен моменту стойки:");
-                pdf.WriteLn($"L = {Math.Round(L_b1, pr)} м - ожидаемая величина пролета");
-                pdf.WriteLn($"L_[вес] = 1,25∙L = 1,25∙{Math.Round(L_b1, pr)} = {Math.Round(1.25 * L_b1, pr)} м - Весовой пролет с 25% запасом на рельеф местности");
+                pdf.WriteLn($"L = {Math.Round(L_b1, Precision)} м - ожидаемая величина пролета");
+                pdf.WriteLn($"L_[вес] = 1,25∙L = 1,25∙{Math.Round(L_b1, Precision)} = {Math.Round(1.25 * L_b1, Precision)} м - Весовой пролет с 25% запасом на рельеф местности");
                 pdf.WriteHeader("Моменты от ветровой и весовой нагрузки:", 3);
 
                 foreach (var feeder in variant.Feeders)
@@ -465,20 +465,20 @@ namespace Mech
                         var Mw = P_w0_оп * L_b1 * (cond.H + H0);
                         var Mn = P_n * (1.25 * L_b1) * shoulder;
                         pdf.WriteLn($"\nФидер {feeder.Number}, {cond.Name}");
-                        pdf.WriteLn($"P_[w0н] = a_[w0]∙k_[l]∙k_[w]∙C_[x]∙W_[0]∙d∙sin²φ = {cond.a_w(env.W0)}∙{cond.k_l(L_b1)}∙{env.k_w}∙{cond.Cx}∙{env.W0}∙{cond.Diam}∙{Math.Pow(Math.Sin(env.φ), 2)} = {Math.Round(P_w0, pr)} Н/м - " +
+                        pdf.WriteLn($"P_[w0н] = a_[w0]∙k_[l]∙k_[w]∙C_[x]∙W_[0]∙d∙sin²φ = {cond.a_w(env.W0)}∙{cond.k_l(L_b1)}∙{env.k_w}∙{cond.Cx}∙{env.W0}∙{cond.Diam}∙{Math.Pow(Math.Sin(env.φ), 2)} = {Math.Round(P_w0, Precision)} Н/м - " +
                                     $"Нормативная нагрузка от ветра без гололеда (ПУЭ 2.5.52)");
-                        pdf.WriteLn($"P_[w0_оп] = P_[w0н]∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = {Math.Round(P_w0, pr)}∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(P_w0_оп, pr)} Н/м - " +
+                        pdf.WriteLn($"P_[w0_оп] = P_[w0н]∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = {Math.Round(P_w0, Precision)}∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(P_w0_оп, Precision)} Н/м - " +
                                     $"Расчетная ветровая нагрузка, воспринимаемая опорой (ПУЭ 2.5.62)");
-                        pdf.WriteLn($"P_[п] = m∙g∙γ_[fвес1] = {cond.Mass}∙{Math.Round(env.g, pr)}∙{gamma_fвес1} = {Math.Round(P_n, pr)} Н/м - " +
+                        pdf.WriteLn($"P_[п] = m∙g∙γ_[fвес1] = {cond.Mass}∙{Math.Round(env.g, Precision)}∙{gamma_fвес1} = {Math.Round(P_n, Precision)} Н/м - " +
                                     $"Расчетная нагрузка на опору ВЛ от веса {cond.Name} (ПУЭ 2.5.69)");
-                        pdf.WriteLn($"F = {Math.Round(shoulder, pr)} м - Плечо от весовой нагрузки {cond.Name} на прогибе опоры");
-                        pdf.WriteLn($"M_[w] = P_[w0_оп]∙L∙(H + H_[0]) = {Math.Round(P_w0_оп, pr)}∙{Math.Round(L_b1, pr)}∙({cond.H} + {H0}) = {Math.Round(Mw, pr)} Н∙м - Момент от ветровой нагрузки на {cond.Name}, воспринимаемый опорой");
-                        pdf.WriteLn($"M_[п] = P_[п]∙L_[вес]∙F = {Math.Round(P_n, pr)}∙{Math.Round(1.25 * L_b1, pr)}∙{Math.Round(shoulder, pr)} = {Math.Round(Mn, pr)} Н∙м - Момент от весовой нагрузки {cond.Name}, воспринимаемый опорой");
+                        pdf.WriteLn($"F = {Math.Round(shoulder, Precision)} м - Плечо от весовой нагрузки {cond.Name} на прогибе опоры");
+                        pdf.WriteLn($"M_[w] = P_[w0_оп]∙L∙(H + H_[0]) = {Math.Round(P_w0_оп, Precision)}∙{Math.Round(L_b1, Precision)}∙({cond.H} + {H0}) = {Math.Round(Mw, Precision)} Н∙м - Момент от ветровой нагрузки на {cond.Name}, воспринимаемый опорой");
+                        pdf.WriteLn($"M_[п] = P_[п]∙L_[вес]∙F = {Math.Round(P_n, Precision)}∙{Math.Round(1.25 * L_b1, Precision)}∙{Math.Round(shoulder, Precision)} = {Math.Round(Mn, Precision)} Н∙м - Момент от весовой нагрузки {cond.Name}, воспринимаемый опорой");
                     }
                 }
 
-                pdf.WriteLn($"\nM_[р1] = ΣM_[w] + ΣM_[п] + M_[01] + M_[g] + ΣM_[b] = {Math.Round(M_wsigmaPrev, pr)} + {Math.Round(M_psigmaPrev, pr)} + {Math.Round(M_01, pr)} + {Math.Round(M_g, pr)} + {Math.Round(M_bVal, pr)} = {Math.Round(M_r1Prev, pr)} Н∙м - Суммарный момент, действующий на стойку");
-                pdf.WriteLn($"L_[в1] = {Math.Round(L_b1, pr)} м - Ветровой пролёт в режиме ветрового давления W0, гололёд отсутствует");
+                pdf.WriteLn($"\nM_[р1] = ΣM_[w] + ΣM_[п] + M_[01] + M_[g] + ΣM_[b] = {Math.Round(M_wsigmaPrev, Precision)} + {Math.Round(M_psigmaPrev, Precision)} + {Math.Round(M_01, Precision)} + {Math.Round(M_g, Precision)} + {Math.Round(M_bVal, Precision)} = {Math.Round(M_r1Prev, Precision)} Н∙м - Суммарный момент, действующий на стойку");
+                pdf.WriteLn($"L_[в1] = {Math.Round(L_b1, Precision)} м - Ветровой пролёт в режиме ветрового давления W0, гололёд отсутствует");
             }
 
             /// ВЕТРОВОЙ ПРОЛЕТ В РЕЖИМЕ ВЕТРОВОГО ДАВЛЕНИЯ Wг
@@ -510,18 +510,18 @@ namespace Mech
                 if (writeToPDF)
                 {
                     pdf.WriteLn($"\nПровод {branch.Name} L=" + branch.Span + " м:");
-                    pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, pr)}∙{Math.Round(branch.S * 1000000, pr)} = {Math.Round(state.T, pr)} Н - Тяжение в рассматриваемом режиме без учета редукции");
-                    pdf.WriteLn($"F = {Math.Round(branch_shoulder, pr)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, pr)}∙{Math.Round(branch.S * 1000000, pr)} = {Math.Round(T_redT, pr)} Н " +
+                    pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
+                    pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
-                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, pr)}∙({Math.Round(branch.H, pr)} + {H0})∙1,3 = {Math.Round(M_b_Val, pr)} Н∙м - " +
+                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                 $"Момент от тяжения провода {branch.Name}, действующий на стойку");
                 }
             }
 
             if (writeToPDF)
             {
-                pdf.WriteLn($"\nΣM_[b] = {Math.Round(M_bVal, pr)} Н∙м - Суммарный момент от тяжения проводов ответвления к вводу, воспринимаемый опорой");
+                pdf.WriteLn($"\nΣM_[b] = {Math.Round(M_bVal, Precision)} Н∙м - Суммарный момент от тяжения проводов ответвления к вводу, воспринимаемый опорой");
             }
 
             var Qsг = env.k_w * env.Wг * pole.Cx0 * pole.A;
@@ -533,8 +533,8 @@ namespace Mech
                 pdf.WriteHeader("Момент от ветровой нагрузки на стойку:", 3);
                 pdf.WriteLn($"Q_[нс2] = k_[w]∙W_[г]∙C_[x0]∙A = {env.k_w}∙{env.Wг}∙{pole.Cx0}∙{pole.A} = {Qsг} Н - Нормативная средняя составляющая ветровой нагрузки на опору (ПУЭ 2.5.59)");
                 pdf.WriteLn($"Q_[нп2] = β∙Q_[нс2] = {pole.β}∙{Qsг} = {Qpг} Н - Нормативная пульсационная составляющая ветровой нагрузки (ПУЭ 2.5.60)");
-                pdf.WriteLn($"Q_[w02] = (Q_[нс2] + Q_[нп2])∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = ({Qsг}+{Qpг})∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(Q0г, pr)} Н - Расчетная ветровая нагрузка на конструкцию опоры (ПУЭ 2.5.63)");
-                pdf.WriteLn($"M_[02] = Q_[w02]∙(H + H_[0])/2 = {Math.Round(Q0г, pr)}∙({pole.H} + {H0})/2 = {Math.Round(M_02, pr)} Н∙м - Момент от ветровой нагрузки на стойку");
+                pdf.WriteLn($"Q_[w02] = (Q_[нс2] + Q_[нп2])∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = ({Qsг}+{Qpг})∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(Q0г, Precision)} Н - Расчетная ветровая нагрузка на конструкцию опоры (ПУЭ 2.5.63)");
+                pdf.WriteLn($"M_[02] = Q_[w02]∙(H + H_[0])/2 = {Math.Round(Q0г, Precision)}∙({pole.H} + {H0})/2 = {Math.Round(M_02, Precision)} Н∙м - Момент от ветровой нагрузки на стойку");
             }
 
             var M_wгsigmaVal = 0d;
@@ -581,8 +581,8 @@ namespace Mech
             if (writeToPDF)
             {
                 pdf.WriteLn("\nИтерационно увеличиваем пролет до тех пор пока момент от нагрузок не будет приближенно равен моменту стойки:");
-                pdf.WriteLn($"L = {Math.Round(L_bг, pr)} м - ожидаемая величина пролета");
-                pdf.WriteLn($"L_[вес] = 1,25∙L = 1,25∙{Math.Round(L_bг, pr)} = {Math.Round(1.25 * L_bг, pr)} м - Весовой пролет с 25% запасом на рельеф местности\n");
+                pdf.WriteLn($"L = {Math.Round(L_bг, Precision)} м - ожидаемая величина пролета");
+                pdf.WriteLn($"L_[вес] = 1,25∙L = 1,25∙{Math.Round(L_bг, Precision)} = {Math.Round(1.25 * L_bг, Precision)} м - Весовой пролет с 25% запасом на рельеф местности\n");
                 pdf.WriteHeader("Моменты от ветровой и весовой нагрузки:", 3);
 
                 foreach (var feeder in variant.Feeders)
@@ -599,26 +599,26 @@ namespace Mech
 
                         pdf.WriteLn($"\nФидер {feeder.Number}, {cond.Name}");
                         pdf.WriteLn($"P_[wгн] = a_[wг]∙k_[l]∙k_[w]∙C_[xг]∙W_[г]∙(d + 2∙k_[i]∙k_[d]∙b_[у])∙sin²φ = {cond.a_w(env.Wг)}∙{cond.k_l(L_bг)}∙{env.k_w}∙" +
-                                    $"{cond.Cxг}∙{env.Wг}∙({cond.Diam} + 2∙{env.k_i}∙{env.k_d}∙{env.Bу})∙{Math.Pow(Math.Sin(env.φ), 2)} = {Math.Round(P_wгн, pr)} Н/м - " +
+                                    $"{cond.Cxг}∙{env.Wг}∙({cond.Diam} + 2∙{env.k_i}∙{env.k_d}∙{env.Bу})∙{Math.Pow(Math.Sin(env.φ), 2)} = {Math.Round(P_wгн, Precision)} Н/м - " +
                                     $"Нормативная нагрузка от ветра при гололеде (ПУЭ 2.5.52)");
-                        pdf.WriteLn($"P_[wг_оп] = P_[wгн]∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = {Math.Round(P_wгн, pr)}∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(P_wг_оп, pr)} Н/м - " +
+                        pdf.WriteLn($"P_[wг_оп] = P_[wгн]∙γ_[nw]∙γ_[pw]∙γ_[fw_оп] = {Math.Round(P_wгн, Precision)}∙{nw}∙{env.γ_pw}∙{gamma_fw_оп} = {Math.Round(P_wг_оп, Precision)} Н/м - " +
                                     $"Расчетная ветровая нагрузка на {cond.Name}, воспринимаемая опорой (ПУЭ 2.5.62)");
-                        pdf.WriteLn($"P_[п] = m∙g∙γ_[fвес1] = {cond.Mass}∙{Math.Round(env.g, pr)}∙{gamma_fвес1} = {Math.Round(P_n, pr)} Н/м - Расчетная нагрузка на опору ВЛ от веса {cond.Name} (ПУЭ 2.5.69)");
-                        pdf.WriteLn($"P_[го] = P_[гн]∙γ_[nг]∙γ_[pг]∙γ_[fг]∙γ_[d_оп] = {Math.Round(cond.Pгн(env), pr)}∙{nг}∙{env.γ_pг}∙{env.γ_fг}∙{gamma_d_оп} = {Math.Round(P_го, pr)} Н/м - " +
+                        pdf.WriteLn($"P_[п] = m∙g∙γ_[fвес1] = {cond.Mass}∙{Math.Round(env.g, Precision)}∙{gamma_fвес1} = {Math.Round(P_n, Precision)} Н/м - Расчетная нагрузка на опору ВЛ от веса {cond.Name} (ПУЭ 2.5.69)");
+                        pdf.WriteLn($"P_[го] = P_[гн]∙γ_[nг]∙γ_[pг]∙γ_[fг]∙γ_[d_оп] = {Math.Round(cond.Pгн(env), Precision)}∙{nг}∙{env.γ_pг}∙{env.γ_fг}∙{gamma_d_оп} = {Math.Round(P_го, Precision)} Н/м - " +
                                     $"Расчетная линейная гололедная нагрузка на 1 м {cond.Name}, воспринимаемая опорами (ПУЭ 2.5.65)");
-                        pdf.WriteLn($"F = {Math.Round(shoulder, pr)} м - Плечо от весовой нагрузки {cond.Name} на прогибе опоры");
-                        pdf.WriteLn($"M_[wг] = P_[wг_оп]∙L∙(H + H_[0]) = {Math.Round(P_wг_оп, pr)}∙{Math.Round(L_bг, pr)}∙({cond.H} + {H0}) = {Math.Round(Mw, pr)} Н∙м - " +
+                        pdf.WriteLn($"F = {Math.Round(shoulder, Precision)} м - Плечо от весовой нагрузки {cond.Name} на прогибе опоры");
+                        pdf.WriteLn($"M_[wг] = P_[wг_оп]∙L∙(H + H_[0]) = {Math.Round(P_wг_оп, Precision)}∙{Math.Round(L_bг, Precision)}∙({cond.H} + {H0}) = {Math.Round(Mw, Precision)} Н∙м - " +
                                     $"Момент от ветровой нагрузки на {cond.Name}, воспринимаемый опорой");
-                        pdf.WriteLn($"M_[пг] = (P_[п]+P_[го])∙L_[вес]∙F = ({Math.Round(P_n, pr)}+{Math.Round(P_го, pr)})∙{Math.Round(1.25 * L_bг, pr)}∙{Math.Round(shoulder, pr)} = " +
-                                    $"{Math.Round(Mn, pr)} Н∙м - Момент от весовой нагрузки {cond.Name}, воспринимаемый опорой");
+                        pdf.WriteLn($"M_[пг] = (P_[п]+P_[го])∙L_[вес]∙F = ({Math.Round(P_n, Precision)}+{Math.Round(P_го, Precision)})∙{Math.Round(1.25 * L_bг, Precision)}∙{Math.Round(shoulder, Precision)} = " +
+                                    $"{Math.Round(Mn, Precision)} Н∙м - Момент от весовой нагрузки {cond.Name}, воспринимаемый опорой");
                     }
                 }
 
-                pdf.WriteLn($"\nM_[р2] = ΣM_[wг] + ΣM_[пг] + M_[02] + M_[g] + ΣM_[b] = {Math.Round(M_wгsigmaPrev, pr)} + {Math.Round(M_pгsigmaPrev, pr)} + {Math.Round(M_02, pr)} + {Math.Round(M_g, pr)} + {Math.Round(M_bVal, pr)} = " +
-                            $"{Math.Round(M_r2Prev, pr)} Н∙м - Суммарный момент, действующий на стойку");
-                pdf.WriteLn($"L_[в2] = {Math.Round(L_bг, pr)} м - Ветровой пролёт в режиме ветра Wг с гололедом");
+                pdf.WriteLn($"\nM_[р2] = ΣM_[wг] + ΣM_[пг] + M_[02] + M_[g] + ΣM_[b] = {Math.Round(M_wгsigmaPrev, Precision)} + {Math.Round(M_pгsigmaPrev, Precision)} + {Math.Round(M_02, Precision)} + {Math.Round(M_g, Precision)} + {Math.Round(M_bVal, Precision)} = " +
+                            $"{Math.Round(M_r2Prev, Precision)} Н∙м - Суммарный момент, действующий на стойку");
+                pdf.WriteLn($"L_[в2] = {Math.Round(L_bг, Precision)} м - Ветровой пролёт в режиме ветра Wг с гололедом");
                 pdf.WriteHeader("Итого ветровой пролёт:", 2);
-                pdf.WriteLn($"L_[в] = min(L_[в1]; L_[в2]) = min({Math.Round(L_b1, pr)}; {Math.Round(L_bг, pr)}) = {Math.Round(Math.Min(L_b1, L_bг), pr)} м");
+                pdf.WriteLn($"L_[в] = min(L_[в1]; L_[в2]) = min({Math.Round(L_b1, Precision)}; {Math.Round(L_bг, Precision)}) = {Math.Round(Math.Min(L_b1, L_bг), Precision)} м");
             }
 
             // The governing wind span is the smaller of the no-ice and ice results.
@@ -734,7 +734,7 @@ namespace Mech
                 pdf.WriteLn($"γ_[nw] = {gamma1} - Коэффициент надежности по ответственности (для расчета ветровой нагрузки)(ПУЭ 2.5.54)");
                 pdf.WriteLn($"γ_[nг] = {gamma2} - Коэффициент надежности по ответственности (для расчета гололедной нагрузки)(ПУЭ 2.5.55)");
                 pdf.WriteLn("Увеличиваем пролет с шагом " + step.ToString() + " м до тех пор, пока соблюдаются габариты сближения.");
-                pdf.WriteLn($"L_[габ.] = L_[прив.] = {Math.Round(result, pr)} м - Ожидаемая величина пролета");
+                pdf.WriteLn($"L_[габ.] = L_[прив.] = {Math.Round(result, Precision)} м - Ожидаемая величина пролета");
 
                 foreach (var cond in GetUniqueConductors(variant))
                 {
@@ -744,7 +744,7 @@ namespace Mech
                 }
 
                 pdf.WriteHeader("Итого габаритный пролёт:", 3);
-                pdf.WriteLn($"L_[габ.] = {Math.Round(result, pr)} м");
+                pdf.WriteLn($"L_[габ.] = {Math.Round(result, Precision)} м");
                 pdf.WriteLn(solveIfOperator);
             }
 
