@@ -973,8 +973,6 @@ namespace Mech
         public static Result CalculateConductor(Conductor conductor, double Lпр, double L, LineEnvironment cc,
             double γ_nw, double γ_nг, List<double> temperatures, OutPDF pdf, bool writeToPDF)
         {
-            int Round_PR = 2;
-
             if (writeToPDF)
             {
                 var h_min = Math.Round(conductor.H - conductor.GetClearance(cc.typeOfTerrain), 1);
@@ -992,11 +990,11 @@ namespace Mech
             {
                 pdf.WriteHeader("Нормативные нагрузки:", 3);
                 pdf.WriteLn($"2) От гололеда (ПУЭ 2.5.53):");
-                pdf.WriteLn($"\tP^[н]_[г] = π∙k_[i]∙k_[d]∙b_[э]∙(d + k_[i]∙k_[d]∙b_[э])∙ρ∙g = π∙{cc.k_i}∙{cc.k_d}∙{cc.Bэ}∙({conductor.Diam} + {cc.k_i}∙{cc.k_d}∙{cc.Bэ})∙{cc.ρ}∙{cc.g} = {Math.Round(P_g_n, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP^[н]_[г] = π∙k_[i]∙k_[d]∙b_[э]∙(d + k_[i]∙k_[d]∙b_[э])∙ρ∙g = π∙{cc.k_i}∙{cc.k_d}∙{cc.Bэ}∙({conductor.Diam} + {cc.k_i}∙{cc.k_d}∙{cc.Bэ})∙{cc.ρ}∙{cc.g} = {Math.Round(P_g_n, Precision)} Н/м.");
                 pdf.WriteLn($"4) От ветра без гололеда (ПУЭ 2.5.52):");
-                pdf.WriteLn($"\tP^[н]_[w0] = a_[w0]∙k_[l]∙k_[w]∙C_[x]∙W_[0]∙d∙sin²φ = {conductor.a_w(cc.W0)}∙{conductor.k_l(Lпр)}∙{cc.k_w}∙{conductor.Cx}∙{cc.W0}∙{conductor.Diam}∙sin²(π/2) = {Math.Round(P_w0_n, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP^[н]_[w0] = a_[w0]∙k_[l]∙k_[w]∙C_[x]∙W_[0]∙d∙sin²φ = {conductor.a_w(cc.W0)}∙{conductor.k_l(Lпр)}∙{cc.k_w}∙{conductor.Cx}∙{cc.W0}∙{conductor.Diam}∙sin²(π/2) = {Math.Round(P_w0_n, Precision)} Н/м.");
                 pdf.WriteLn($"5) От ветра при гололеде (ПУЭ 2.5.52):");
-                pdf.WriteLn($"\tP^[н]_[wг] = a_[wг]∙k_[l]∙k_[w]∙C_[xг]∙W_[г]∙(d + 2∙k_[i]∙k_[d]∙b_[у])∙sin²φ = {conductor.a_w(cc.Wг)}∙{conductor.k_l(Lпр)}∙{cc.k_w}∙{conductor.Cxг}∙{cc.Wг}∙({conductor.Diam} + 2∙{cc.k_i}∙{cc.k_d}∙{cc.Bу})∙sin²(π/2) = {Math.Round(P_wg_n, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP^[н]_[wг] = a_[wг]∙k_[l]∙k_[w]∙C_[xг]∙W_[г]∙(d + 2∙k_[i]∙k_[d]∙b_[у])∙sin²φ = {conductor.a_w(cc.Wг)}∙{conductor.k_l(Lпр)}∙{cc.k_w}∙{conductor.Cxг}∙{cc.Wг}∙({conductor.Diam} + 2∙{cc.k_i}∙{cc.k_d}∙{cc.Bу})∙sin²(π/2) = {Math.Round(P_wg_n, Precision)} Н/м.");
             }
 
             var P_1 = conductor.Mass * cc.g;
@@ -1011,19 +1009,19 @@ namespace Mech
             {
                 pdf.WriteHeader("Расчетные нагрузки:", 3);
                 pdf.WriteLn("1) От собственного веса:");
-                pdf.WriteLn($"\tP_[1] = m∙g = {conductor.Mass}∙{cc.g} = {Math.Round(P_1, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[1] = m∙g = {conductor.Mass}∙{cc.g} = {Math.Round(P_1, Precision)} Н/м.");
                 pdf.WriteLn("2) Расчетная линейная гололедная нагрузка (ПУЭ 2.5.55):");
-                pdf.WriteLn($"\tP_[г] = P^[н]_[г]∙γ_[nг]∙γ_[pг]∙γ_[fг]∙γ_[d] = {Math.Round(P_g_n, Round_PR)}∙{γ_nг}∙{cc.γ_pг}∙{cc.γ_fг}∙{cc.γ_d} = {Math.Round(P_g, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[г] = P^[н]_[г]∙γ_[nг]∙γ_[pг]∙γ_[fг]∙γ_[d] = {Math.Round(P_g_n, Precision)}∙{γ_nг}∙{cc.γ_pг}∙{cc.γ_fг}∙{cc.γ_d} = {Math.Round(P_g, Precision)} Н/м.");
                 pdf.WriteLn("3) От веса провода/кабеля, покрытого гололедом:");
-                pdf.WriteLn($"\tP_[3] = P_[1]+P_[г] = {Math.Round(P_1, Round_PR)}+{Math.Round(P_g, Round_PR)} = {Math.Round(P3, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[3] = P_[1]+P_[г] = {Math.Round(P_1, Precision)}+{Math.Round(P_g, Precision)} = {Math.Round(P3, Precision)} Н/м.");
                 pdf.WriteLn($"4) Расчетная ветровая нагрузка без гололеда (ПУЭ 2.5.54):");
-                pdf.WriteLn($"\tP_[w0] = P^[н]_[w0]∙γ_[nw]∙γ_[pw]∙γ_[fw] = {Math.Round(P_w0_n, Round_PR)}∙{γ_nw}∙{cc.γ_pw}∙{cc.γ_fw} = {Math.Round(P_w0, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[w0] = P^[н]_[w0]∙γ_[nw]∙γ_[pw]∙γ_[fw] = {Math.Round(P_w0_n, Precision)}∙{γ_nw}∙{cc.γ_pw}∙{cc.γ_fw} = {Math.Round(P_w0, Precision)} Н/м.");
                 pdf.WriteLn($"5) Расчетная ветровая нагрузка при гололеде(ПУЭ 2.5.54):");
-                pdf.WriteLn($"\tP_[wг] = P_[wгн]∙γ_[nw]∙γ_[pw]∙γ_[fw] = {Math.Round(P_wg_n, Round_PR)}∙{γ_nw}∙{cc.γ_pw}∙{cc.γ_fw} = {Math.Round(P_wg, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[wг] = P_[wгн]∙γ_[nw]∙γ_[pw]∙γ_[fw] = {Math.Round(P_wg_n, Precision)}∙{γ_nw}∙{cc.γ_pw}∙{cc.γ_fw} = {Math.Round(P_wg, Precision)} Н/м.");
                 pdf.WriteLn($"6) От веса провода и давления ветра на провод, свободный от гололеда:");
-                pdf.WriteLn($"\tP_[6] = √(P_[1]^[2]+P_[w0]^[2]) = √({Math.Round(P_1, Round_PR)}^[2]+{Math.Round(P_w0, Round_PR)}^[2]) = {Math.Round(P6, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[6] = √(P_[1]^[2]+P_[w0]^[2]) = √({Math.Round(P_1, Precision)}^[2]+{Math.Round(P_w0, Precision)}^[2]) = {Math.Round(P6, Precision)} Н/м.");
                 pdf.WriteLn($"7) От веса провода с гололедом и давления ветра на него:");
-                pdf.WriteLn($"\tP_[7] = √(P_[3]^[2]+P_[wг]^[2]) = √({Math.Round(P3, Round_PR)}^[2]+{Math.Round(P_wg, Round_PR)}^[2]) = {Math.Round(P7, Round_PR)} Н/м.");
+                pdf.WriteLn($"\tP_[7] = √(P_[3]^[2]+P_[wг]^[2]) = √({Math.Round(P3, Precision)}^[2]+{Math.Round(P_wg, Precision)}^[2]) = {Math.Round(P7, Precision)} Н/м.");
             }
 
             var gamma1 = P_1 / conductor.S;
@@ -1037,13 +1035,13 @@ namespace Mech
             if (writeToPDF)
             {
                 pdf.WriteHeader("Удельные нагрузки:", 3);
-                pdf.WriteLn($"1) γ_[1] = P_[1]/S = {Math.Round(P_1, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"2) γ_[г] = P_[г]/S = {Math.Round(P_g, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gamma_g / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"3) γ_[3] = P_[3]/S = {Math.Round(P3, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gamma3 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"4) γ_[w0] = P_[w0]/S = {Math.Round(P_w0, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gammaW0 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"5) γ_[wг] = P_[wг]/S = {Math.Round(P_wg, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gammaWG / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"6) γ_[6] = P_[6]/S = {Math.Round(P6, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gamma6 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"7) γ_[7] = P_[7]/S = {Math.Round(P7, Round_PR)}/{conductor.S * 1000000} = {Math.Round(gamma7 / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"1) γ_[1] = P_[1]/S = {Math.Round(P_1, Precision)}/{conductor.S * 1000000} = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"2) γ_[г] = P_[г]/S = {Math.Round(P_g, Precision)}/{conductor.S * 1000000} = {Math.Round(gamma_g / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"3) γ_[3] = P_[3]/S = {Math.Round(P3, Precision)}/{conductor.S * 1000000} = {Math.Round(gamma3 / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"4) γ_[w0] = P_[w0]/S = {Math.Round(P_w0, Precision)}/{conductor.S * 1000000} = {Math.Round(gammaW0 / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"5) γ_[wг] = P_[wг]/S = {Math.Round(P_wg, Precision)}/{conductor.S * 1000000} = {Math.Round(gammaWG / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"6) γ_[6] = P_[6]/S = {Math.Round(P6, Precision)}/{conductor.S * 1000000} = {Math.Round(gamma6 / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"7) γ_[7] = P_[7]/S = {Math.Round(P7, Precision)}/{conductor.S * 1000000} = {Math.Round(gamma7 / 1000000, Precision)} Н/(м∙мм^[2])");
             }
 
             double tPmax; ///температура шестого или седьмого режима в зависимости от того какой из них расчетный
@@ -1062,7 +1060,7 @@ namespace Mech
                 {
                     pdf.WriteLn($"γ_[6] > γ_[7]");
                     pdf.WriteLn($"t_[pmax] = t_[w0] = {cc.tw0} °C");
-                    pdf.WriteLn($"γ_[pmax] = γ_[6] = {Math.Round(gamma6 / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                    pdf.WriteLn($"γ_[pmax] = γ_[6] = {Math.Round(gamma6 / 1000000, Precision)} Н/(м∙мм^[2])");
                 }
             }
             else
@@ -1077,7 +1075,7 @@ namespace Mech
                 {
                     pdf.WriteLn($"γ_[7] > γ_[6]");
                     pdf.WriteLn($"t_[pmax] = t_[г] = {cc.tг} °C");
-                    pdf.WriteLn($"γ_[pmax] = γ_[7] = {Math.Round(gamma7 / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                    pdf.WriteLn($"γ_[pmax] = γ_[7] = {Math.Round(gamma7 / 1000000, Precision)} Н/(м∙мм^[2])");
                 }
             }
 
@@ -1085,10 +1083,10 @@ namespace Mech
             {
                 pdf.WriteHeader("Допустимое тяжение в режимах наибольшей нагрузки и низшей температуры:", 3);
                 pdf.WriteLn($"T_[p_доп] = min(T_[max], T_[н]) = min({conductor.Tmax}, {conductor.Tн}) = {conductor.T_p_доп} Н.");
-                pdf.WriteLn($"σ_[p_доп] = T_[p_доп]/S = {conductor.T_p_доп}/{conductor.S * 1000000} = {Math.Round(conductor.σ_p_доп / 1000000, Round_PR)} Н/мм^[2].");
+                pdf.WriteLn($"σ_[p_доп] = T_[p_доп]/S = {conductor.T_p_доп}/{conductor.S * 1000000} = {Math.Round(conductor.σ_p_доп / 1000000, Precision)} Н/мм^[2].");
                 pdf.WriteHeader("Допустимое тяжение в режиме среднегодовой температуры", 3);
                 pdf.WriteLn($"T_[сг_доп] = min(T_[max_сг_вибр], T_[max_сг], T_[н]) = min({conductor.T_max_сг_вибр}, {conductor.T_max_сг}, {conductor.Tн}) = {conductor.T_сг_доп} Н.");
-                pdf.WriteLn($"σ_[сг_доп] = T_[сг_доп]/S = {conductor.T_сг_доп}/{conductor.S * 1000000} = {Math.Round(conductor.σ_сг_доп / 1000000, Round_PR)} Н/мм^[2].");
+                pdf.WriteLn($"σ_[сг_доп] = T_[сг_доп]/S = {conductor.T_сг_доп}/{conductor.S * 1000000} = {Math.Round(conductor.σ_сг_доп / 1000000, Precision)} Н/мм^[2].");
             }
 
             string nameOfInitMode = string.Empty;
@@ -1105,20 +1103,20 @@ namespace Mech
             {
                 pdf.WriteHeader("Выбор исходного режима", 3);
                 pdf.WriteLn("Условия для выбора:");
-                pdf.WriteLn($"σ_[сг] ≤ σ_[сг_доп];\tσ_[сг] ≤ {Math.Round(conductor.σ_сг_доп / 1000000, Round_PR)} Н/мм^[2]");
-                pdf.WriteLn($"σ_[pmax] ≤ σ_[p_доп];\tσ_[pmax] ≤ {Math.Round(conductor.σ_p_доп / 1000000, Round_PR)} Н/мм^[2]");
+                pdf.WriteLn($"σ_[сг] ≤ σ_[сг_доп];\tσ_[сг] ≤ {Math.Round(conductor.σ_сг_доп / 1000000, Precision)} Н/мм^[2]");
+                pdf.WriteLn($"σ_[pmax] ≤ σ_[p_доп];\tσ_[pmax] ≤ {Math.Round(conductor.σ_p_доп / 1000000, Precision)} Н/мм^[2]");
                 pdf.WriteLn("\nПредполагаем режим низшей температуры в качестве исходного:");
                 pdf.WriteLn($"t_[0] = t_[min] = {cc.tmin} °C");
-                pdf.WriteLn($"σ_[0] = σ_[p_доп] = {Math.Round(conductor.σ_p_доп / 1000000, Round_PR)} Н/мм^[2]");
-                pdf.WriteLn($"γ_[0] = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"σ_[0] = σ_[p_доп] = {Math.Round(conductor.σ_p_доп / 1000000, Precision)} Н/мм^[2]");
+                pdf.WriteLn($"γ_[0] = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
                 pdf.WriteLn("Из уравнения состояния провода находим σ_[сг]:");
                 pdf.WriteLn($"t = t_[сг] = {cc.tсг} °C");
-                pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"σ_[сг] = {Math.Round(sigma_сг_2 / 1000000, Round_PR)} Н/мм^[2]");
+                pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"σ_[сг] = {Math.Round(sigma_сг_2 / 1000000, Precision)} Н/мм^[2]");
                 pdf.WriteLn("Из уравнения состояния провода находим σ_[pmax]:");
                 pdf.WriteLn($"t = t_[pmax] = {tPmax} °C");
-                pdf.WriteLn($"γ = γ_[pmax] = {Math.Round(gammaMax / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                pdf.WriteLn($"σ_[pmax] = {Math.Round(sigmap_2 / 1000000, Round_PR)} Н/мм^[2]");
+                pdf.WriteLn($"γ = γ_[pmax] = {Math.Round(gammaMax / 1000000, Precision)} Н/(м∙мм^[2])");
+                pdf.WriteLn($"σ_[pmax] = {Math.Round(sigmap_2 / 1000000, Precision)} Н/мм^[2]");
             }
 
             ///Расчетный режим с низкой температурой - условия работы аппаратов продолжительного включения
@@ -1141,16 +1139,16 @@ namespace Mech
                     pdf.WriteLn($"Условие не выполняется.");
                     pdf.WriteLn($"\nПредполагаем режим наибольшей нагрузки в качестве исходного:");
                     pdf.WriteLn($"t_[0] = t_[pmax] = {tPmax} °C");
-                    pdf.WriteLn($"σ_[0] = σ_[p_доп] = {Math.Round(conductor.σ_p_доп / 1000000, Round_PR)} Н/мм^[2]");
-                    pdf.WriteLn($"γ_[0] = γ_[pmax] = {Math.Round(gammaMax / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                    pdf.WriteLn($"σ_[0] = σ_[p_доп] = {Math.Round(conductor.σ_p_доп / 1000000, Precision)} Н/мм^[2]");
+                    pdf.WriteLn($"γ_[0] = γ_[pmax] = {Math.Round(gammaMax / 1000000, Precision)} Н/(м∙мм^[2])");
                     pdf.WriteLn("Из уравнения состояния провода находим σ_[сг]:");
                     pdf.WriteLn($"t = t_[сг] = {cc.tсг} °C");
-                    pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                    pdf.WriteLn($"σ_[сг] = {Math.Round(sigma_сг_3 / 1000000, Round_PR)} Н/мм^[2]");
+                    pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
+                    pdf.WriteLn($"σ_[сг] = {Math.Round(sigma_сг_3 / 1000000, Precision)} Н/мм^[2]");
                     pdf.WriteLn("Из уравнения состояния провода находим σ_[tmin]:");
                     pdf.WriteLn($"t = t_[min] = {cc.tmin} °C");
-                    pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                    pdf.WriteLn($"σ_[tmin] = {Math.Round(sigma_p_3 / 1000000, Round_PR)} Н/мм^[2]");
+                    pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
+                    pdf.WriteLn($"σ_[tmin] = {Math.Round(sigma_p_3 / 1000000, Precision)} Н/мм^[2]");
                 }
 
                 ///Расчетный режим с высоким тяжением – условия работы токоведущей арматуры в режиме наибольших ветровых нагрузок
@@ -1173,16 +1171,16 @@ namespace Mech
                         pdf.WriteLn($"Условие не выполняется.");
                         pdf.WriteLn($"\nПредполагаем режим среднегодовой тепмпературы в качестве исходного:");
                         pdf.WriteLn($"t_[0] = t_[сг] = {cc.tсг} °C");
-                        pdf.WriteLn($"σ_[0] = σ_[сг_доп] = {Math.Round(conductor.σ_сг_доп / 1000000, Round_PR)} Н/мм^[2]");
-                        pdf.WriteLn($"γ_[0] = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
+                        pdf.WriteLn($"σ_[0] = σ_[сг_доп] = {Math.Round(conductor.σ_сг_доп / 1000000, Precision)} Н/мм^[2]");
+                        pdf.WriteLn($"γ_[0] = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
                         pdf.WriteLn("Из уравнения состояния провода находим σ_[pmax]:");
                         pdf.WriteLn($"t = t_[pmax] = {tPmax} °C");
-                        pdf.WriteLn($"γ = γ_[pmax] = {Math.Round(gammaMax / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                        pdf.WriteLn($"σ_[pmax] = {Math.Round(sigma_сг_4 / 1000000, Round_PR)} Н/мм^[2]");
+                        pdf.WriteLn($"γ = γ_[pmax] = {Math.Round(gammaMax / 1000000, Precision)} Н/(м∙мм^[2])");
+                        pdf.WriteLn($"σ_[pmax] = {Math.Round(sigma_сг_4 / 1000000, Precision)} Н/мм^[2]");
                         pdf.WriteLn("Из уравнения состояния провода находим σ_[tmin]:");
                         pdf.WriteLn($"t = t_[min] = {cc.tmin} °C");
-                        pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Round_PR)} Н/(м∙мм^[2])");
-                        pdf.WriteLn($"σ_[tmin] = {Math.Round(sigma_p_4 / 1000000, Round_PR)} Н/мм^[2]");
+                        pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
+                        pdf.WriteLn($"σ_[tmin] = {Math.Round(sigma_p_4 / 1000000, Precision)} Н/мм^[2]");
                     }
 
                     ///Расчетный частный режим с напряжением сгаб – условия работы токоведущей арматуры с учетом коррозионного износа (ρ = 0)
@@ -1296,10 +1294,10 @@ namespace Mech
                 {
                     PDFTabel.Rows[rowIndex].Cells[0].AddParagraph(state.ModeName);
                     PDFTabel.Rows[rowIndex].Cells[1].AddParagraph(state.t.ToString());
-                    PDFTabel.Rows[rowIndex].Cells[2].AddParagraph(Math.Round(state.γ / 1000000, Round_PR).ToString());
-                    PDFTabel.Rows[rowIndex].Cells[3].AddParagraph(Math.Round(state.σ / 1000000, Round_PR).ToString());
-                    PDFTabel.Rows[rowIndex].Cells[4].AddParagraph(Math.Round(state.T, Round_PR).ToString());
-                    PDFTabel.Rows[rowIndex].Cells[5].AddParagraph(Math.Round(state.f, Round_PR).ToString());
+                    PDFTabel.Rows[rowIndex].Cells[2].AddParagraph(Math.Round(state.γ / 1000000, Precision).ToString());
+                    PDFTabel.Rows[rowIndex].Cells[3].AddParagraph(Math.Round(state.σ / 1000000, Precision).ToString());
+                    PDFTabel.Rows[rowIndex].Cells[4].AddParagraph(Math.Round(state.T, Precision).ToString());
+                    PDFTabel.Rows[rowIndex].Cells[5].AddParagraph(Math.Round(state.f, Precision).ToString());
                     rowIndex++;
                 }
             }
