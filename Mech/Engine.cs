@@ -246,19 +246,19 @@ namespace Mech
                     
                     if (writeSags)
                     {
-                        resultRow.Cells[8].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmin").f, 2).ToString("0.00"));
+                        resultRow.Cells[8].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmin").f, Precision).ToString("0.00"));
                         int index = 0;
                         foreach (var state in result.States_mounting)
                         {
                             // Erection values start at column 9, right after the tmin column at 8,
                             // in the same order as the temperatures.
-                            resultRow.Cells[index + numOfColsFor1Temperature + 2].AddParagraph(Math.Round(state.f, 2).ToString("0.00"));
+                            resultRow.Cells[index + numOfColsFor1Temperature + 2].AddParagraph(Math.Round(state.f, Precision).ToString("0.00"));
                             index++;
                         }
                         // The last two columns are tmax and ice at −5; CreatePDFTable headers the
                         // last one with climat.tг.
-                        resultRow.Cells[numOfRows - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").f, 2).ToString("0.00"));
-                        resultRow.Cells[numOfRows - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").f, 2).ToString("0.00"));
+                        resultRow.Cells[numOfRows - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").f, Precision).ToString("0.00"));
+                        resultRow.Cells[numOfRows - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").f, Precision).ToString("0.00"));
                     }
                     else
                     {
