@@ -207,19 +207,19 @@ namespace Mech
                 int numOfColsFor1Temperature = 7; ///кол-во столбцов под данные при определенной температуре
                 // Temperature columns plus three more: tmin, tmax and ice.
                 int numOfcols = temperatures.Count + 3; ///столбцы под температуры монтажа + столбцы tmin, tmax и гололеда
-                // Named as rows but this is the total column count: span, mode, six states, then
+                // The total column count: span, mode, six states, then
                 // the temperature columns.
-                int numOfRows = 1 + numOfColsFor1Temperature + numOfcols; ///общее число столбцов: пролет, 7 столбцов под режимы и столбцы под температуры
-                int numOfRows1 = uniqueSpans.Count() + 2; ///2 строки под заголовки, остальные под пролеты
+                int totalNumOfCols = 1 + numOfColsFor1Temperature + numOfcols; ///общее число столбцов: пролет, 7 столбцов под режимы и столбцы под температуры
+                int numOfRows = uniqueSpans.Count() + 2; ///2 строки под заголовки, остальные под пролеты
 
-                Table resultTable = CreatePDFTable(climat, numOfRows, numOfRows1, temperatures, writeSags, pdf);
+                Table resultTable = CreatePDFTable(climat, totalNumOfCols, numOfRows, temperatures, writeSags, pdf);
 
                 double gamma1 = γ_nw(variant);
                 double gamma2 = γ_nг(variant);
 
                 // Rows 0 and 1 are headers, so data rows start at 2 and are offset by 2 into
                 // uniqueSpans.
-                for (int i = 2; i < numOfRows1; i++)
+                for (int i = 2; i < numOfRows; i++)
                 {
                     var span = uniqueSpans[i - 2];
                     Result result;
@@ -257,8 +257,8 @@ namespace Mech
                         }
                         // The last two columns are tmax and ice at −5; CreatePDFTable headers the
                         // last one with climat.tг.
-                        resultRow.Cells[numOfRows - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").f, Precision).ToString("0.00"));
-                        resultRow.Cells[numOfRows - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").f, Precision).ToString("0.00"));
+                        resultRow.Cells[totalNumOfCols - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").f, Precision).ToString("0.00"));
+                        resultRow.Cells[totalNumOfCols - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").f, Precision).ToString("0.00"));
                     }
                     else
                     {
@@ -269,8 +269,8 @@ namespace Mech
                             resultRow.Cells[index + numOfColsFor1Temperature + 2].AddParagraph(Math.Round(state.T).ToString());
                             index++;
                         }
-                        resultRow.Cells[numOfRows - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").T).ToString());
-                        resultRow.Cells[numOfRows - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").T).ToString());
+                        resultRow.Cells[totalNumOfCols - 2].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "tmax").T).ToString());
+                        resultRow.Cells[totalNumOfCols - 1].AddParagraph(Math.Round(result.States_pue.Find(n => n.ModeName == "(-5)Г").T).ToString());
                     }
                 }
             }
