@@ -168,8 +168,8 @@ namespace Mech
             // Duplicate spans are dropped so each distinct length gets one table row; this list,
             // not spans, sets the row count below.
             var uniqueSpans = spans.Distinct().ToList();
-            var uniqueConducots = GetUniqueConductors(variant);
-            foreach (var cond in uniqueConducots)
+            var uniqueConductors = GetUniqueConductors(variant);
+            foreach (var cond in uniqueConductors)
             {
                 pdf.document.AddSection().PageSetup.Orientation = Orientation.Landscape;
                 if (writeSags)
