@@ -126,10 +126,10 @@ namespace Mech
 
                         var curClimatUnpopulated = (LineEnvironment)curClimat.Clone();
                         curClimatUnpopulated.typeOfTerrain = LineEnvironment.TypeOfTerrain.Unpopulated;
-                        var curClimatNoized = (LineEnvironment)curClimat.Clone();
+                        var curClimatForBranches = (LineEnvironment)curClimat.Clone();
                         // A φ = π copy is used only for branch tensions in ComputeWindSpan; sin²π
                         // is close to zero, so the wind on the branches has almost no effect.
-                        curClimatNoized.φ = Math.PI;
+                        curClimatForBranches.φ = Math.PI;
 
                         // Each cell runs two full span searches and a wind-span search: 16 cells
                         // for each variant.
@@ -138,7 +138,7 @@ namespace Mech
                         resultTable.Rows[row1].Cells[col + j - 1].AddParagraph(Math.Round(unPopSpan, 1).ToString());
                         resultTable.Rows[row2].Cells[col + j - 1].AddParagraph(Math.Round(popSpan, 1).ToString());
 
-                        double windingSpan = ComputeWindSpan(curClimat, curClimatNoized, variant, selectedPole, pdf, false);
+                        double windingSpan = ComputeWindSpan(curClimat, curClimatForBranches, variant, selectedPole, pdf, false);
                         resultTable.Rows[row3].Cells[col + j - 1].AddParagraph(Math.Round(windingSpan, 1).ToString());
                     }
                     col = col + numOfColsFor1Reg;
