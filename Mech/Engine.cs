@@ -138,8 +138,8 @@ namespace Mech
                         resultTable.Rows[row1].Cells[col + j - 1].AddParagraph(Math.Round(unPopSpan, 1).ToString());
                         resultTable.Rows[row2].Cells[col + j - 1].AddParagraph(Math.Round(popSpan, 1).ToString());
 
-                        double windingSpan = ComputeWindSpan(curClimat, curClimatForBranches, variant, selectedPole, pdf, false);
-                        resultTable.Rows[row3].Cells[col + j - 1].AddParagraph(Math.Round(windingSpan, 1).ToString());
+                        double windSpan = ComputeWindSpan(curClimat, curClimatForBranches, variant, selectedPole, pdf, false);
+                        resultTable.Rows[row3].Cells[col + j - 1].AddParagraph(Math.Round(windSpan, 1).ToString());
                     }
                     col = col + numOfColsFor1Reg;
                 }
