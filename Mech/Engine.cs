@@ -345,7 +345,6 @@ namespace Mech
             }
 
             double step = 1; ///шаг приращения длины ветрового пролета для метода ближайшего соседа(перебора)
-            var windingSpan_climat1 = 0d;
 
             /// ВЕТРОВОЙ ПРОЛЕТ В РЕЖИМЕ ВЕТРОВОГО ДАВЛЕНИЯ W0
             double L_b1 = 0; ///длина ветрового пролёта
@@ -622,9 +621,7 @@ namespace Mech
             }
 
             // The governing wind span is the smaller of the no-ice and ice results.
-            windingSpan_climat1 = Math.Min(L_b1, L_bг);
-
-            return windingSpan_climat1; 
+            return Math.Min(L_b1, L_bг);
         }
 
         /// <summary>
