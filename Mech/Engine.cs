@@ -1194,26 +1194,26 @@ namespace Mech
 
             double tBase; ///выбор тяжения для каждого из исходных уравнений состояния
             double gammaBase;
-            double T_base;
+            double sigmaBase;
             // If none of the three tries passed, Mode stays unknown and the default branch throws.
             switch (Conductor.Mode)
             {
                 case Conductor.InitialMode.tminMode:
                     tBase = cc.tmin;
                     gammaBase = gamma1;
-                    T_base = conductor.σ_p_доп;
+                    sigmaBase = conductor.σ_p_доп;
                     nameOfInitMode = "tmin";
                     break;
                 case Conductor.InitialMode.pmaxMode:
                     tBase = tPmax;
                     gammaBase = gammaMax;
-                    T_base = conductor.σ_p_доп;
+                    sigmaBase = conductor.σ_p_доп;
                     nameOfInitMode = "Pmax";
                     break;
                 case Conductor.InitialMode.aatMode:
                     tBase = cc.tсг;
                     gammaBase = gamma1;
-                    T_base = conductor.σ_сг_доп;
+                    sigmaBase = conductor.σ_сг_доп;
                     nameOfInitMode = "tсг";
                     break;
                 default:
@@ -1236,7 +1236,7 @@ namespace Mech
 
             foreach (var state in result.States_pue)
             {
-                state.σ = conductor.FindRoot(Lпр, tBase, gammaBase, T_base, state.t, state.γ);
+                state.σ = conductor.FindRoot(Lпр, tBase, gammaBase, sigmaBase, state.t, state.γ);
                 state.T = state.σ * conductor.S;
                 // Parabola sag f = γL²/(8σ). It uses the real span L while the tension uses the
                 // ruling span Lпр. For γ = 0.03 N/(m·mm²), L = 50, σ = 60 N/mm² this gives f ≈
@@ -1254,7 +1254,7 @@ namespace Mech
             ///находим натяжения для отдельных уравнений состояния
             foreach (var state in result.States_mounting)
             {
-                state.σ = conductor.FindRoot(Lпр, tBase, gammaBase, T_base, state.t, state.γ);
+                state.σ = conductor.FindRoot(Lпр, tBase, gammaBase, sigmaBase, state.t, state.γ);
                 state.T = state.σ * conductor.S;
                 state.f = (state.γ * Math.Pow(L, 2)) / (8 * state.σ);
             }
