@@ -1160,7 +1160,7 @@ namespace Mech
                 else
                 {
                     // Third try: average temperature at σ_сг_доп as the base.
-                    var sigma_сг_4 = conductor.FindRoot(Lпр, cc.tсг, gamma1, conductor.σ_сг_доп, tPmax, gammaMax); ///Расчетный частный режим с напряжением сгаб
+                    var sigma_pmax_4 = conductor.FindRoot(Lпр, cc.tсг, gamma1, conductor.σ_сг_доп, tPmax, gammaMax); ///Расчетный частный режим с напряжением сгаб
                     var sigma_p_4 = conductor.FindRoot(Lпр, cc.tсг, gamma1, conductor.σ_сг_доп, cc.tmin, gamma1); ///Расчетный режим с низкой температурой
 
                     if (writeToPDF)
@@ -1173,7 +1173,7 @@ namespace Mech
                         pdf.WriteLn("Из уравнения состояния провода находим σ_[pmax]:");
                         pdf.WriteLn($"t = t_[pmax] = {tPmax} °C");
                         pdf.WriteLn($"γ = γ_[pmax] = {Math.Round(gammaMax / 1000000, Precision)} Н/(м∙мм^[2])");
-                        pdf.WriteLn($"σ_[pmax] = {Math.Round(sigma_сг_4 / 1000000, Precision)} Н/мм^[2]");
+                        pdf.WriteLn($"σ_[pmax] = {Math.Round(sigma_pmax_4 / 1000000, Precision)} Н/мм^[2]");
                         pdf.WriteLn("Из уравнения состояния провода находим σ_[tmin]:");
                         pdf.WriteLn($"t = t_[min] = {cc.tmin} °C");
                         pdf.WriteLn($"γ = γ_[1] = {Math.Round(gamma1 / 1000000, Precision)} Н/(м∙мм^[2])");
@@ -1181,7 +1181,7 @@ namespace Mech
                     }
 
                     ///Расчетный частный режим с напряжением сгаб – условия работы токоведущей арматуры с учетом коррозионного износа (ρ = 0)
-                    if (sigma_сг_4 <= conductor.σ_p_доп && sigma_p_4 <= conductor.σ_p_доп && sigma_сг_4 != 0 && sigma_p_4 != 0)
+                    if (sigma_pmax_4 <= conductor.σ_p_доп && sigma_p_4 <= conductor.σ_p_доп && sigma_pmax_4 != 0 && sigma_p_4 != 0)
                     {
                         Conductor.Mode = Conductor.InitialMode.aatMode;
                         if (writeToPDF)
