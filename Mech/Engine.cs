@@ -699,7 +699,7 @@ namespace Mech
                     double firstOffsetX = firstPair.conductor.Offset_X; ///берем смещение X провода из пары, для определения положения провода на рисунке
                     // Both conductors are compared in the t+15 state; this name has to exist in
                     // States_pue.
-                    double firstSag = firstPair.conductor.H - firstPair.result.States_pue.Find(n => n.ModeName == "t+15").f; ///из результирующего класса берем режим t+15 и определяем сколько осталось до стрелы провеса 
+                    double firstLowPoint = firstPair.conductor.H - firstPair.result.States_pue.Find(n => n.ModeName == "t+15").f; ///из результирующего класса берем режим t+15 и определяем сколько осталось до стрелы провеса 
                     foreach (var secondPair in resultPairList) ///идем по всем результирующим классам для определения других проводов
                     {
                         // Equals keeps a conductor from being checked against itself. Each pair is
@@ -708,11 +708,11 @@ namespace Mech
                         {
 
                             double secondOffsetX = secondPair.conductor.Offset_X; ///графически легче проводить для всей пары отдельно считать смещение и стрелу провеса
-                            double secondSag = secondPair.conductor.H - secondPair.result.States_pue.Find(n => n.ModeName == "t+15").f;
+                            double secondLowPoint = secondPair.conductor.H - secondPair.result.States_pue.Find(n => n.ModeName == "t+15").f;
                             // A straight distance under 0.3 m between two conductors at mid span,
                             // from their horizontal offsets and the heights of their lowest
                             // points, ends the search.
-                            if (Math.Sqrt(Math.Pow(secondOffsetX - firstOffsetX, 2) + Math.Pow(secondSag - firstSag, 2)) < 0.3) ///выполняется ли габарит сближения
+                            if (Math.Sqrt(Math.Pow(secondOffsetX - firstOffsetX, 2) + Math.Pow(secondLowPoint - firstLowPoint, 2)) < 0.3) ///выполняется ли габарит сближения
                             {
                                 allIsCorrect = false;
                                 solveIfOperator = "Решающий фактор - расстояние от " + firstPair.conductor.Name + " до " + secondPair.conductor.Name + " в пролете";
