@@ -659,7 +659,7 @@ namespace Mech
             var gamma1 = γ_nw(variant);
             var gamma2 = γ_nг(variant);
             bool allIsCorrect = true; ///отслеживает выполняются ли условия
-            string solveIfOperator = string.Empty; ///добавляется в pdf таблицу чтобы пользователь понимал какое условие решающее
+            string decisiveFactor = string.Empty; ///добавляется в pdf таблицу чтобы пользователь понимал какое условие решающее
             // Spans grow by step until the first one that breaks a rule. result takes only the
             // spans that pass, so the value returned is the last one that passes.
             while (allIsCorrect) ///пока всё условия выполняются, либо до тех пор пока не появится решающий фактор
@@ -682,7 +682,7 @@ namespace Mech
                         if (conductor.H - res.MaxSag < conductor.GetClearance(climat.typeOfTerrain)) ///если габарит провода меньше допустимого; подвеска минус стрела провеса = габарит
                         {
                             allIsCorrect = false; 
-                            solveIfOperator = "Решающий фактор - предельный габарит от " + conductor.Name + " до земли";
+                            decisiveFactor = "Решающий фактор - предельный габарит от " + conductor.Name + " до земли";
                             break;
                         }
                         resultPairList.Add(new ResultPair(conductor, res));
@@ -715,7 +715,7 @@ namespace Mech
                             if (Math.Sqrt(Math.Pow(secondOffsetX - firstOffsetX, 2) + Math.Pow(secondLowPoint - firstLowPoint, 2)) < 0.3) ///выполняется ли габарит сближения
                             {
                                 allIsCorrect = false;
-                                solveIfOperator = "Решающий фактор - расстояние от " + firstPair.conductor.Name + " до " + secondPair.conductor.Name + " в пролете";
+                                decisiveFactor = "Решающий фактор - расстояние от " + firstPair.conductor.Name + " до " + secondPair.conductor.Name + " в пролете";
                                 break;
                             }
                         }
@@ -742,7 +742,7 @@ namespace Mech
 
                 pdf.WriteHeader("Итого габаритный пролёт:", 3);
                 pdf.WriteLn($"L_[габ.] = {Math.Round(result, Precision)} м");
-                pdf.WriteLn(solveIfOperator);
+                pdf.WriteLn(decisiveFactor);
             }
 
             return result;
