@@ -214,8 +214,8 @@ namespace Mech
 
                 Table resultTable = CreatePDFTable(climat, totalNumOfCols, numOfRows, temperatures, writeSags, pdf);
 
-                double gamma1 = γ_nw(variant);
-                double gamma2 = γ_nг(variant);
+                double nw = γ_nw(variant);
+                double nг = γ_nг(variant);
 
                 // Rows 0 and 1 are headers, so data rows start at 2 and are offset by 2 into
                 // uniqueSpans.
@@ -225,11 +225,11 @@ namespace Mech
                     Result result;
                     if (useAverageSpan)
                     {
-                        result = CalculateConductor(cond, averSpan, span, climat, gamma1, gamma2, temperatures, pdf, false);
+                        result = CalculateConductor(cond, averSpan, span, climat, nw, nг, temperatures, pdf, false);
                     }
                     else
                     {
-                        result = CalculateConductor(cond, span, span, climat, gamma1, gamma2, temperatures, pdf, false);
+                        result = CalculateConductor(cond, span, span, climat, nw, nг, temperatures, pdf, false);
                     }
 
                     var resultRow = resultTable.Rows[i];
@@ -656,8 +656,8 @@ namespace Mech
         {
             var result = 0d; ///требуемый габаритный пролет
             double step = 1; ///шаг перебора 
-            var gamma1 = γ_nw(variant);
-            var gamma2 = γ_nг(variant);
+            var nw = γ_nw(variant);
+            var nг = γ_nг(variant);
             bool allIsCorrect = true; ///отслеживает выполняются ли условия
             string decisiveFactor = string.Empty; ///добавляется в pdf таблицу чтобы пользователь понимал какое условие решающее
             // Spans grow by step until the first one that breaks a rule. result takes only the
@@ -676,7 +676,7 @@ namespace Mech
                     }
                     foreach (var conductor in fd.Conductors)
                     {
-                        var res = CalculateConductor(conductor, currentSpan, currentSpan, climat, gamma1, gamma2, new List<double>(), pdf, false);
+                        var res = CalculateConductor(conductor, currentSpan, currentSpan, climat, nw, nг, new List<double>(), pdf, false);
                         // Clearance is suspension height minus the largest sag in any state;
                         // MaxSag comes from Result.
                         if (conductor.H - res.MaxSag < conductor.GetClearance(climat.typeOfTerrain)) ///если габарит провода меньше допустимого; подвеска минус стрела провеса = габарит
@@ -728,8 +728,8 @@ namespace Mech
             {
                 pdf.document.AddSection().PageSetup.Orientation = Orientation.Portrait;
                 pdf.WriteHeader("Расчет габаритного пролета", 1);
-                pdf.WriteLn($"γ_[nw] = {gamma1} - Коэффициент надежности по ответственности (для расчета ветровой нагрузки)(ПУЭ 2.5.54)");
-                pdf.WriteLn($"γ_[nг] = {gamma2} - Коэффициент надежности по ответственности (для расчета гололедной нагрузки)(ПУЭ 2.5.55)");
+                pdf.WriteLn($"γ_[nw] = {nw} - Коэффициент надежности по ответственности (для расчета ветровой нагрузки)(ПУЭ 2.5.54)");
+                pdf.WriteLn($"γ_[nг] = {nг} - Коэффициент надежности по ответственности (для расчета гололедной нагрузки)(ПУЭ 2.5.55)");
                 pdf.WriteLn("Увеличиваем пролет с шагом " + step.ToString() + " м до тех пор, пока соблюдаются габариты сближения.");
                 pdf.WriteLn($"L_[габ.] = L_[прив.] = {Math.Round(result, Precision)} м - Ожидаемая величина пролета");
 
@@ -737,7 +737,7 @@ namespace Mech
                 {
                     // The detailed report is done again at the final span for unique conductors
                     // only, with writeToPDF on; the search itself ran without output.
-                    CalculateConductor(cond, result, result, climat, gamma1, gamma2, new List<double>(), pdf, true);
+                    CalculateConductor(cond, result, result, climat, nw, nг, new List<double>(), pdf, true);
                 }
 
                 pdf.WriteHeader("Итого габаритный пролёт:", 3);
