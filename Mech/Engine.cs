@@ -367,8 +367,8 @@ namespace Mech
                 // Wind-without-ice state: the "В" name must match the one set in
                 // CalculateConductor, or Find returns null.
                 var state = result.States_pue.Find(n => n.ModeName == "В");
-                var T_reduction = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
-                var T_redT = T_reduction * branch.S;
+                var sigma_red = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
+                var T_redT = sigma_red * branch.S;
                 var M_b_Val = T_redT * (branch.H + H0) * gamma_fw_оп;
 
                 M_bVal = M_bVal + M_b_Val;
@@ -378,7 +378,7 @@ namespace Mech
                     pdf.WriteLn($"\nПровод {branch.Name}, L={branch.Span} м:");
                     pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
                     pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
                     pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                            $"Момент от тяжения провода {branch.Name}, действующий на стойку");
@@ -500,8 +500,8 @@ namespace Mech
                 var branch_shoulder = GetShoulder(pole.H, pole.f, 0, branch.H);
 
                 var state = result.States_pue.Find(n => n.ModeName == "ВГ (Pmax)");
-                var T_reduction = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
-                var T_redT = T_reduction * branch.S;
+                var sigma_red = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
+                var T_redT = sigma_red * branch.S;
                 var M_b_Val = T_redT * (branch.H + H0) * gamma_fw_оп;
 
                 M_bVal = M_bVal + M_b_Val;
@@ -511,7 +511,7 @@ namespace Mech
                     pdf.WriteLn($"\nПровод {branch.Name} L=" + branch.Span + " м:");
                     pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
                     pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(T_reduction / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
                     pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                 $"Момент от тяжения провода {branch.Name}, действующий на стойку");
