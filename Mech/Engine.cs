@@ -907,9 +907,9 @@ namespace Mech
             }
             
             int n = 0;
-            foreach (var fbr in variant.Feeders)
+            foreach (var feeder in variant.Feeders)
             {
-                foreach (var wire in fbr.Conductors)
+                foreach (var wire in feeder.Conductors)
                 {
                     PDFTabel.Rows[1].Cells[n + 2].AddParagraph(wire.Name).Format.Font.Bold = true;
                     PDFTabel.Rows[2].Cells[n + 2].AddParagraph((wire.Diam * 1000).ToString());
