@@ -760,8 +760,8 @@ namespace Mech
             if (U <= 1000)
             {
                 // Counts the feeders up to 1000 V, the same band as the branch above.
-                var NotBigger = variant.Feeders.Count(n => n.Voltage <= 1000);
-                if (NotBigger == 1)
+                var feedersInBand = variant.Feeders.Count(n => n.Voltage <= 1000);
+                if (feedersInBand == 1)
                 {
                     return 0.9;
                 }
@@ -770,8 +770,8 @@ namespace Mech
             }
             else if (U > 1000 && U <= 220000)
             {
-                var NotBigger = variant.Feeders.Count(n => n.Voltage > 1000 && n.Voltage <= 220000);
-                if (NotBigger == 1)
+                var feedersInBand = variant.Feeders.Count(n => n.Voltage > 1000 && n.Voltage <= 220000);
+                if (feedersInBand == 1)
                 {
                     return 1;
                 }
@@ -790,8 +790,8 @@ namespace Mech
             var U = variant.Feeders.Max(n => n.Voltage);
             if (U <= 1000)            
             {
-                var NotBigger = variant.Feeders.Count(n => n.Voltage <= 1000);
-                if (NotBigger == 1)
+                var feedersInBand = variant.Feeders.Count(n => n.Voltage <= 1000);
+                if (feedersInBand == 1)
                 {
                     return 0.9;
                 }
@@ -800,8 +800,8 @@ namespace Mech
             }
             else if (U > 1000 && U <= 220000)
             {
-                var NotBigger = variant.Feeders.Count(n => n.Voltage > 1000 && n.Voltage <= 220000);
-                if (NotBigger == 1)
+                var feedersInBand = variant.Feeders.Count(n => n.Voltage > 1000 && n.Voltage <= 220000);
+                if (feedersInBand == 1)
                 {
                     return 1;
                 }
