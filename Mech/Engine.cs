@@ -368,8 +368,8 @@ namespace Mech
                 // CalculateConductor, or Find returns null.
                 var state = result.States_pue.Find(n => n.ModeName == "В");
                 var sigma_red = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
-                var T_redT = sigma_red * branch.S;
-                var M_b_Val = T_redT * (branch.H + H0) * gamma_fw_оп;
+                var T_red = sigma_red * branch.S;
+                var M_b_Val = T_red * (branch.H + H0) * gamma_fw_оп;
 
                 M_bVal = M_bVal + M_b_Val;
 
@@ -378,9 +378,9 @@ namespace Mech
                     pdf.WriteLn($"\nПровод {branch.Name}, L={branch.Span} м:");
                     pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
                     pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_red, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
-                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
+                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_red, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                            $"Момент от тяжения провода {branch.Name}, действующий на стойку");
                 }
             }
@@ -501,8 +501,8 @@ namespace Mech
 
                 var state = result.States_pue.Find(n => n.ModeName == "ВГ (Pmax)");
                 var sigma_red = Reduction(branch.Span, branch_shoulder, state.γ, state.σ);
-                var T_redT = sigma_red * branch.S;
-                var M_b_Val = T_redT * (branch.H + H0) * gamma_fw_оп;
+                var T_red = sigma_red * branch.S;
+                var M_b_Val = T_red * (branch.H + H0) * gamma_fw_оп;
 
                 M_bVal = M_bVal + M_b_Val;
 
@@ -511,9 +511,9 @@ namespace Mech
                     pdf.WriteLn($"\nПровод {branch.Name} L=" + branch.Span + " м:");
                     pdf.WriteLn($"T = σ∙S = {Math.Round(state.σ / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(state.T, Precision)} Н - Тяжение в рассматриваемом режиме без учета редукции");
                     pdf.WriteLn($"F = {Math.Round(branch_shoulder, Precision)} м - Прогиб опоры в месте крепления ответвления к вводу");
-                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_redT, Precision)} Н " +
+                    pdf.WriteLn($"T_[ред.] = σ_[ред.]∙S = {Math.Round(sigma_red / 1000000, Precision)}∙{Math.Round(branch.S * 1000000, Precision)} = {Math.Round(T_red, Precision)} Н " +
                                                          $"- Тяжение в рассматриваемом режиме с учетом редукции");
-                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_redT, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
+                    pdf.WriteLn($"M_[b] = T_[ред.]∙(h + H_[0])∙1,3 = {Math.Round(T_red, Precision)}∙({Math.Round(branch.H, Precision)} + {H0})∙1,3 = {Math.Round(M_b_Val, Precision)} Н∙м - " +
                                 $"Момент от тяжения провода {branch.Name}, действующий на стойку");
                 }
             }
