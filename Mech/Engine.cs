@@ -972,9 +972,9 @@ namespace Mech
         {
             if (writeToPDF)
             {
-                var h_min = Math.Round(conductor.H - conductor.GetClearance(cc.typeOfTerrain), 1);
+                var f_max = Math.Round(conductor.H - conductor.GetClearance(cc.typeOfTerrain), 1);
                 pdf.WriteHeader(conductor.Name, 2);
-                pdf.WriteLn($"f_[max] = h - Г = {conductor.H} - {conductor.GetClearance(cc.typeOfTerrain)} = {h_min} м - Допустимая стрела провеса");
+                pdf.WriteLn($"f_[max] = h - Г = {conductor.H} - {conductor.GetClearance(cc.typeOfTerrain)} = {f_max} м - Допустимая стрела провеса");
                 pdf.WriteLn($"a_[w0] = {conductor.a_w(cc.W0)} - Коэффициент, учитывающий неравномерность ветрового давления по пролету ВЛ (ПУЭ 2.5.52).");
                 pdf.WriteLn($"a_[wг] = {conductor.a_w(cc.Wг)} - Коэффициент, учитывающий неравномерность ветрового давления по пролету ВЛ (ПУЭ 2.5.52).");
             }
