@@ -25,8 +25,8 @@ namespace LorroRio
 
         public int Compare(string x, string y)
         {
-            String s1 = x as string;
-            String s2 = y as string;
+            String s1 = x;
+            String s2 = y;
 
             if (s1 == null || s2 == null)
                 return 0;
@@ -72,15 +72,13 @@ namespace LorroRio
 
                 if (Char.IsDigit(thisChunk[0]) && Char.IsDigit(thatChunk[0]))
                 {
-                    BigInteger thisNumericChunk1 = BigInteger.Parse(thisChunk.ToString());
-                    thisNumericChunk = thisNumericChunk1;
-                    BigInteger thatNumericChunk1 = BigInteger.Parse(thatChunk.ToString());
-                    thatNumericChunk = thatNumericChunk1;
+                    thisNumericChunk = BigInteger.Parse(thisChunk.ToString());
+                    thatNumericChunk = BigInteger.Parse(thatChunk.ToString());
 
-                    if (thisNumericChunk1 < thatNumericChunk1)
+                    if (thisNumericChunk < thatNumericChunk)
                         result = -1;
 
-                    if (thisNumericChunk1 > thatNumericChunk1)
+                    if (thisNumericChunk > thatNumericChunk)
                         result = 1;
                 }
                 else
