@@ -20,7 +20,7 @@ namespace LorroRio
         /// <summary>Получить имена блоков активного чертежа.</summary>
         List<string> GetBlockNames();
         /// <summary>Заменить имя блока по ссылке.</summary>
-        string ReplaceBlockRefepence(string newBlockName, string handle);
+        string ReplaceBlockReference(string newBlockName, string handle);
         /// <summary>Получить режим точности чисел чертежа.</summary>
         int GetLUPREC();
         /// <summary>Нарисовать спецификацию выбранной опоры в мехе.</summary>

@@ -187,7 +187,7 @@ namespace LorroRio.ViewModels
 
                             // The replace returns a new handle, which must be stored before OnChanged
                             // so later lookups find the new block.
-                            this.Handle = cadFacade.ReplaceBlockRefepence(blockName, this.Handle);
+                            this.Handle = cadFacade.ReplaceBlockReference(blockName, this.Handle);
                             this.BlockName = blockName;
 
 

@@ -156,7 +156,7 @@ namespace CadHost
             return drawing.Elements("block").Select(n => (string)n.Attribute("name")).Distinct().ToList();
         }
 
-        public string ReplaceBlockRefepence(string newBlockName, string handle)
+        public string ReplaceBlockReference(string newBlockName, string handle)
         {
             var block = Block(handle);
             block.SetAttributeValue("handle", NewHandle());
