@@ -79,8 +79,8 @@ namespace LorroRio
                              Comment = comment ?? String.Empty
                          };
 
-            var headings_table_row = DbContext.Context.specification_headings;
-            var units_table_row = DbContext.Context.units;
+            var headings_table = DbContext.Context.specification_headings;
+            var units_table = DbContext.Context.units;
 
             // The user database is checked first, so a user element whose ID also exists in the
             // main catalogue takes precedence over the catalogue entry.
@@ -109,8 +109,8 @@ namespace LorroRio
                 // The heading ID must exist in specification_headings; if Find returns null, the
                 // order lookup below will throw.
                 int id_default_heading = row.Field<int>("id_default_heading");
-                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table_row.Rows.Find(id_default_heading), "heading");
-                part.TargetHeaderOrder = headings_table_row.Rows.Find(id_default_heading).Field<int>("order");
+                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table.Rows.Find(id_default_heading), "heading");
+                part.TargetHeaderOrder = headings_table.Rows.Find(id_default_heading).Field<int>("order");
             }
             else if (DbContext.Context.elements.Rows.Contains(id_element))
             {
@@ -125,7 +125,7 @@ namespace LorroRio
                 part.Supplier = GetPartSupplier(row.Field<string>("originFactory")) ?? string.Empty;
                 // The unit key must exist in the units table, because the localized lookup
                 // receives the found row.
-                part.Unit = LocalizedDataRowRepository.GetLocalizedText(units_table_row.Rows.Find(row.Field<string>("unit")), "unit");
+                part.Unit = LocalizedDataRowRepository.GetLocalizedText(units_table.Rows.Find(row.Field<string>("unit")), "unit");
 
                 if (row.Field<double?>("weight").HasValue)
                     part.Weight = row.Field<double>("weight");
@@ -141,8 +141,8 @@ namespace LorroRio
                 part.IsUserPart = false;
 
                 int id_default_heading = row.Field<int>("id_default_heading");
-                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table_row.Rows.Find(id_default_heading), "heading");
-                part.TargetHeaderOrder = headings_table_row.Rows.Find(id_default_heading).Field<int>("order");
+                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table.Rows.Find(id_default_heading), "heading");
+                part.TargetHeaderOrder = headings_table.Rows.Find(id_default_heading).Field<int>("order");
             }
             else
             {
@@ -152,7 +152,7 @@ namespace LorroRio
                 part.LongName = id_element;
                 part.Code = string.Empty;
                 part.Supplier = string.Empty;
-                part.Unit = LocalizedDataRowRepository.GetLocalizedText(units_table_row.Rows.Find("шт."), "unit");
+                part.Unit = LocalizedDataRowRepository.GetLocalizedText(units_table.Rows.Find("шт."), "unit");
                 part.Weight = 0;
                 part.Price = 0;
 
@@ -161,8 +161,8 @@ namespace LorroRio
                 part.IDnotFound = true;
                 part.IsUserPart = false;
 
-                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table_row.Rows.Find(0), "heading");
-                part.TargetHeaderOrder = headings_table_row.Rows.Find(0).Field<int>("order");
+                part.TargetHeaderName = LocalizedDataRowRepository.GetLocalizedText(headings_table.Rows.Find(0), "heading");
+                part.TargetHeaderOrder = headings_table.Rows.Find(0).Field<int>("order");
             }
 
             return part;
