@@ -640,13 +640,13 @@ namespace LorroRio
         {
             var rootFolders = new ObservableCollection<Item>();
 
-            Item user_folder;
+            Item mainDBfolder;
 
             // The root node is labelled with the local database version when running from local
             // files, and with the server name otherwise.
             if (DbContext.Mode == QuaraVelDbContextMode.Local)
             {
-                user_folder = new MainDB
+                mainDBfolder = new MainDB
                                   {
                                       Name = String.Format(Res_Strings.localDBname, DbContext.DataBaseVersion),
                                       Items = new ObservableCollection<Item>(),
@@ -655,7 +655,7 @@ namespace LorroRio
             }
             else
             {
-                user_folder = new MainDBServer
+                mainDBfolder = new MainDBServer
                                   {
                                       Name = "catalog-server.example",
                                       Items = new ObservableCollection<Item>(),
@@ -665,7 +665,7 @@ namespace LorroRio
 
 
 
-            rootFolders.Add(user_folder);
+            rootFolders.Add(mainDBfolder);
 
             var standard_projects_table = DbContext.Context.standard_projects;
 
@@ -688,7 +688,7 @@ namespace LorroRio
                 
                 foreach (var users_standard in users_standards)
                 {
-                    AddFolder(users_standard, user_folder, true, polesOnly);
+                    AddFolder(users_standard, mainDBfolder, true, polesOnly);
                 }
             }
             else
@@ -699,11 +699,11 @@ namespace LorroRio
                     // globalized location, compared case-insensitively, starts expanded.
                     if (globalizedStandard.Field<string>("number").ToUpper() == PreferencesRepository.GetPreferences().GlobalizedLocation.ToUpper())
                     {
-                        AddFolder(globalizedStandard, user_folder, true, polesOnly);
+                        AddFolder(globalizedStandard, mainDBfolder, true, polesOnly);
                     }
                     else
                     {
-                        AddFolder(globalizedStandard, user_folder, false, polesOnly);
+                        AddFolder(globalizedStandard, mainDBfolder, false, polesOnly);
                     }
                 }
             }
