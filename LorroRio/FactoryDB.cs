@@ -867,24 +867,24 @@ namespace LorroRio
 
             if (sortedBySortorderStructures.Count() > 0)
             {
-                foreach (var structures in sortedBySortorderStructures)
+                foreach (var structure in sortedBySortorderStructures)
                 {
-                    string fullName = structures.Field<string>("fullName");
+                    string fullName = structure.Field<string>("fullName");
                     if (string.IsNullOrWhiteSpace(fullName))
                     {
                         fullName = Res_Strings.noDescription;
                     }
                     var palette = new StructurePaletteViewModel
                     {
-                        Name = structures.Field<string>("id"),
+                        Name = structure.Field<string>("id"),
                         Description = fullName,
                         Files = new ObservableCollection<FileLink>()
                     };
                     folder.Items.Add(palette);
 
-                    var dwgobjects_elements = DbContext.Context.dwgobjects_links.AsEnumerable()
+                    var dwgobject_links = DbContext.Context.dwgobjects_links.AsEnumerable()
                                                         .Where(n => n.Field<string>("id_dwgobject") == palette.Name);
-                    foreach (var dwgobject_link in dwgobjects_elements)
+                    foreach (var dwgobject_link in dwgobject_links)
                     {
                         string linkUrl = dwgobject_link.Field<string>("link_url");
                         string linkText = dwgobject_link.Field<string>("link_text");
