@@ -1382,7 +1382,7 @@ namespace LorroRio
                 Tmax_annual = conductor.Field<double>("Tmax_annual");
             }
             
-            var sg = new Mech.Conductor(conductor.Field<string>("id_element"),
+            return new Mech.Conductor(conductor.Field<string>("id_element"),
                                         conductor.Field<double>("diameter"),
                                         elWeight,
                                         conductor.Field<double>("cross_section"),
@@ -1397,8 +1397,6 @@ namespace LorroRio
                                         LocalizedDataRowRepository.GetLocalizedValue(conductor, "clearance_pop", LocalizationType.Location),
                                         LocalizedDataRowRepository.GetLocalizedValue(conductor, "clearance_unpop", LocalizationType.Location),
                                         conductorVM.X);
-
-            return sg;
         }
 
         /// <summary>
@@ -1426,7 +1424,7 @@ namespace LorroRio
             else Tmax_annual = conductor.Field<double>("Tmax_annual");
 
 
-            var sg = new Mech.Branch(conductor.Field<string>("id_element"),
+            return new Mech.Branch(conductor.Field<string>("id_element"),
                                         conductor.Field<double>("diameter"),
                                         elWeight,
                                         conductor.Field<double>("cross_section"),
@@ -1438,8 +1436,6 @@ namespace LorroRio
                                         conductorVM.Tн,
                                         conductorVM.Y,
                                         conductorVM.Span);
-
-            return sg;
         }
 
         /// <summary>
