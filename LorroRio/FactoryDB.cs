@@ -211,7 +211,7 @@ namespace LorroRio
         /// <returns>Поставщик.</returns>
         public static string GetPartSupplier(string supplier)
         {
-            var table = (DataTable) DbContext.Context.suppliers;
+            var table = DbContext.Context.suppliers;
 
             // Find returns null for an unknown supplier ID, which is then shown as it is. A null
             // supplier argument reaches Find as the key.
@@ -318,7 +318,7 @@ namespace LorroRio
                 // quantities. For example, two items for the same element with counts 2 and 3 give
                 // one part with Quantity 5. The first occurrence keeps its comment and its BOM
                 // flag.
-                if (unionParts.Select(n => n).Any(n => n.ID_element == newPart.ID_element))
+                if (unionParts.Any(n => n.ID_element == newPart.ID_element))
                 {
                     unionParts.Where(n => n.ID_element == newPart.ID_element).First().Quantity += newPart.Quantity;
                     continue;
@@ -332,7 +332,7 @@ namespace LorroRio
             // parts end up sorted by TargetHeaderOrder, and parts under the same heading keep
             // ID_element order. Swapping the two calls would sort by ID first and lose heading
             // grouping.
-            foreach(var part in unionParts.Select(n=>n).OrderBy(n=>n.ID_element).OrderBy(n=>n.TargetHeaderOrder))
+            foreach(var part in unionParts.OrderBy(n=>n.ID_element).OrderBy(n=>n.TargetHeaderOrder))
             {
                 item.Parts.Add(part);
             }
@@ -390,7 +390,7 @@ namespace LorroRio
                     Part newPart = CreatePart(row.Field<string>("id_element"), row.Field<double>("count"), true, string.Empty);
                     // Rows that repeat an element are merged by summing "count", so each element
                     // ID appears only once in Parts.
-                    if (unionParts.Select(n => n).Any(n => n.ID_element == newPart.ID_element))
+                    if (unionParts.Any(n => n.ID_element == newPart.ID_element))
                     {
                         unionParts.Where(n => n.ID_element == newPart.ID_element).First().Quantity += newPart.Quantity;
                         continue;
@@ -401,7 +401,7 @@ namespace LorroRio
                 item.Parts = new ObservableCollection<Part>();
                 // Same stable double sort as above: heading order is the primary key, ID_element
                 // breaks ties within a heading.
-                foreach (var part in unionParts.Select(n => n).OrderBy(n => n.ID_element).OrderBy(n => n.TargetHeaderOrder))
+                foreach (var part in unionParts.OrderBy(n => n.ID_element).OrderBy(n => n.TargetHeaderOrder))
                 {
                     item.Parts.Add(part);
                 }
