@@ -1128,16 +1128,15 @@ namespace LorroRio
         /// </summary>
         public static ObservableCollection<TypeOfObject> CreateAllTypesOfObjects()
         {
-            var temp = new ObservableCollection<TypeOfObject>();
+            var types = new ObservableCollection<TypeOfObject>();
             foreach (DataRow item in DbContext.Context.types_of_dwgobjects.Rows)
             {
-                var newType = FactoryDB.CreateTypeOfObject(item.Field<string>("id_type"));
-                temp.Add(newType);
+                types.Add(FactoryDB.CreateTypeOfObject(item.Field<string>("id_type")));
             }
 
             var result = new ObservableCollection<TypeOfObject>();
             // The types are sorted by their localized names for display.
-            foreach (var item in temp.OrderBy(n=>n.LocalizedName))
+            foreach (var item in types.OrderBy(n=>n.LocalizedName))
             {
                 result.Add(item);
             }
