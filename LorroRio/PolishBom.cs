@@ -268,10 +268,10 @@ namespace LorroRio
         private DataTable CreateEmptyTable()
         {
             DataTable myTable = new DataTable();
-            DataColumn id_element = new DataColumn(numberColumnName, Type.GetType("System.String"));
+            DataColumn number = new DataColumn(numberColumnName, Type.GetType("System.String"));
             DataColumn targetHeaderName = new DataColumn(headingColumnName, Type.GetType("System.String"));
             DataColumn targetHeaderOrder = new DataColumn(headingOrderColumnName, Type.GetType("System.Int32"));
-            DataColumn longName = new DataColumn(partNameColumnName, Type.GetType("System.String"));
+            DataColumn partName = new DataColumn(partNameColumnName, Type.GetType("System.String"));
             DataColumn description = new DataColumn(partDescriptionColumnName, Type.GetType("System.String"));
             DataColumn unit = new DataColumn(unitColumnName, Type.GetType("System.String"));
             DataColumn quantity = new DataColumn(totalColumnName, Type.GetType("System.Double"));
@@ -280,10 +280,10 @@ namespace LorroRio
             DataColumn comment = new DataColumn(commentColumnName, Type.GetType("System.String"));
             DataColumn supplier = new DataColumn(supplierColumnName, Type.GetType("System.String"));
 
-            myTable.Columns.Add(id_element);
+            myTable.Columns.Add(number);
             myTable.Columns.Add(targetHeaderName);
             myTable.Columns.Add(targetHeaderOrder);
-            myTable.Columns.Add(longName);
+            myTable.Columns.Add(partName);
             myTable.Columns.Add(description);
             myTable.Columns.Add(unit);
             myTable.Columns.Add(quantity);
@@ -294,7 +294,7 @@ namespace LorroRio
 
             // The key column is called partName but holds the part ID. The long name goes into
             // partDescription.
-            myTable.PrimaryKey = new[] { myTable.Columns[targetHeaderName.ColumnName], myTable.Columns[longName.ColumnName] };
+            myTable.PrimaryKey = new[] { myTable.Columns[targetHeaderName.ColumnName], myTable.Columns[partName.ColumnName] };
             return myTable;
         }
 
