@@ -595,14 +595,14 @@ namespace LorroRio
             //Цикл заполнения таблицы с опорами
             for (var i = 0; i < bom.PolesTable.Rows.Count; i++)
             {
-                var column = bom.PolesTable.Rows[i];
+                var row = bom.PolesTable.Rows[i];
                 var rowIndexDataCells = i + rowIndexPoles;
                 for (var j = 0; j < colIndexConst; j++)
                 {
                     if (j == 0)
-                        ws.Cell(rowIndexDataCells, j + colIndexPoles).SetValue(column.ItemArray[j].ToString());
+                        ws.Cell(rowIndexDataCells, j + colIndexPoles).SetValue(row.ItemArray[j].ToString());
                     else
-                        ws.Cell(rowIndexDataCells, j + colIndexPoles).Value = column.ItemArray[j];
+                        ws.Cell(rowIndexDataCells, j + colIndexPoles).Value = row.ItemArray[j];
                 }
                 int index = colIndexConst;
                 int index1 = 0;
@@ -610,7 +610,7 @@ namespace LorroRio
                 {
                     //Сдвиг на постоянное число ячеек
                     var newCellX = index1*2 + colIndexPoles + colIndexConst;
-                    ws.Cell(rowIndexDataCells, newCellX).Value = column.ItemArray[index];
+                    ws.Cell(rowIndexDataCells, newCellX).Value = row.ItemArray[index];
                     index += 1;
                     index1++;
                 }
@@ -651,15 +651,15 @@ namespace LorroRio
             //Запись значений в основную таблицу по столбцам
             for (var i = 0; i < bom.ConductorsMarkingsTable.Rows.Count; i++)
             {
-                var column = bom.ConductorsMarkingsTable.Rows[i];
+                var row = bom.ConductorsMarkingsTable.Rows[i];
                 // Метки пролётов пишутся в строку самого провода в таблице опор (наименование начинается с его ID).
-                var rowIndexDataCells = rowIndexPoles + bom.PolesTable.Rows.IndexOf(bom.PolesTable.AsEnumerable().First(r => r.Field<string>(2).StartsWith(column.Field<string>(0) + " ")));
+                var rowIndexDataCells = rowIndexPoles + bom.PolesTable.Rows.IndexOf(bom.PolesTable.AsEnumerable().First(r => r.Field<string>(2).StartsWith(row.Field<string>(0) + " ")));
                 int index = 1;
                 int index1 = 0;
                 while (index < bom.ConductorsMarkingsTable.Columns.Count)
                 {
                     var newCellX = index1 * 2 + colIndexPoles + colIndexConst;
-                    ws.Cell( rowIndexDataCells, newCellX).Value = column.ItemArray[index];
+                    ws.Cell( rowIndexDataCells, newCellX).Value = row.ItemArray[index];
                     index += 1;
                     index1++;
                 }
@@ -671,21 +671,21 @@ namespace LorroRio
                 //Основная таблица
                 for (var i = 0; i < bom.ServiceLinesTable.Rows.Count; i++)
                 {
-                    var column = bom.ServiceLinesTable.Rows[i];
+                    var row = bom.ServiceLinesTable.Rows[i];
                     var rowIndexDataCells = i + rowIndexServicesPoles;
                     for (var j = 0; j < colIndexConst; j++)
                     {
                         if (j == 0)
-                            ws.Cell(rowIndexDataCells, j + colIndexServicesPoles).SetValue(column.ItemArray[j].ToString());
+                            ws.Cell(rowIndexDataCells, j + colIndexServicesPoles).SetValue(row.ItemArray[j].ToString());
                         else
-                            ws.Cell(rowIndexDataCells, j + colIndexServicesPoles).Value = column.ItemArray[j];
+                            ws.Cell(rowIndexDataCells, j + colIndexServicesPoles).Value = row.ItemArray[j];
                     }
                     int index = colIndexConst;
                     int index1 = 0;
                     while (index < bom.ServiceLinesTable.Columns.Count)
                     {
                         var newCellX = index1 * 2 + colIndexServicesPoles + colIndexConst;
-                        ws.Cell( rowIndexDataCells, newCellX).Value = column.ItemArray[index];
+                        ws.Cell( rowIndexDataCells, newCellX).Value = row.ItemArray[index];
                         index += 1;
                         index1++;
                     }
