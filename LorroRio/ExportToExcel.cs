@@ -625,15 +625,15 @@ namespace LorroRio
                 
                 for (var i = 0; i < bom.PolesHeadingsTable.Columns.Count; i++)
                 {
-                    var newCellY = i * 2 + colIndexPolesHeadings;
+                    var newCellX = i * 2 + colIndexPolesHeadings;
                     
-                    ws.Cell(rowIndexHeadingCells, newCellY).Value = headingsRows.ItemArray[i];
+                    ws.Cell(rowIndexHeadingCells, newCellX).Value = headingsRows.ItemArray[i];
                     //Для 2 строчки делаем вертикальное выравнивание
                     if (j==2)
                     {                  
                     // The third heading row is rotated over a 3-row by 2-column block, matching
                     // the vertical merge done later at rows 11 to 13.
-                    ws.Range(rowIndexHeadingCells, newCellY, rowIndexHeadingCells+2, newCellY +1).Style.Alignment.TextRotation = 90;
+                    ws.Range(rowIndexHeadingCells, newCellX, rowIndexHeadingCells+2, newCellX +1).Style.Alignment.TextRotation = 90;
                     }
                 }
             }
@@ -644,8 +644,8 @@ namespace LorroRio
                 for (var i = 0; i < bom.SpansTable.Columns.Count; i++)
                 {
                     //Сдвиг на 2 потому что каждую ячейку надо расширить на 2 для удобного чтения значений
-                    var newCellY = i * 2 + colIndexSpans;
-                    ws.Cell( rowIndexSpansCells, newCellY).Value = spansRow.ItemArray[i];
+                    var newCellX = i * 2 + colIndexSpans;
+                    ws.Cell( rowIndexSpansCells, newCellX).Value = spansRow.ItemArray[i];
                 }
                 
             //Запись значений в основную таблицу по столбцам
@@ -698,18 +698,18 @@ namespace LorroRio
                     var rowIndexHeadingCells = j + rowIndexServicesPolesHeadings ;
                     for (var i = 0; i < bom.ServiceLinesHeadingsTable.Columns.Count; i++)
                     {
-                        var newCellY = i * 2 + colIndexServicesPolesHeadings;
+                        var newCellX = i * 2 + colIndexServicesPolesHeadings;
 
-                        ws.Cell(rowIndexHeadingCells, newCellY).Value = headingsRows.ItemArray[i];
+                        ws.Cell(rowIndexHeadingCells, newCellX).Value = headingsRows.ItemArray[i];
                         //2 и 4 строчки делаем вертикальное выравнивание
                         if (j == 1)
                         {
-                            ws.Range(rowIndexHeadingCells, newCellY, rowIndexHeadingCells,  newCellY+1).Style.Alignment.TextRotation = 90;
+                            ws.Range(rowIndexHeadingCells, newCellX, rowIndexHeadingCells,  newCellX+1).Style.Alignment.TextRotation = 90;
                         }
 
                         if (j == 3)
                         {
-                            ws.Range(rowIndexHeadingCells, newCellY, rowIndexHeadingCells+2, newCellY+1).Style.Alignment.TextRotation = 90;
+                            ws.Range(rowIndexHeadingCells, newCellX, rowIndexHeadingCells+2, newCellX+1).Style.Alignment.TextRotation = 90;
                         }
                     }
                 }
