@@ -204,7 +204,7 @@ namespace LorroRio
 
         private static string FillPricelistRow(IXLWorksheet ws, Section header)
         {
-            string currenceFormat = string.Empty;
+            string currencyFormat = string.Empty;
 
             // Two CellBelow moves per section mirror FillBomRow: one for the section heading row
             // and one more so the first part lands on the row after it. Dropping either shifts
@@ -225,7 +225,7 @@ namespace LorroRio
                 else
                 {
                     if (!string.IsNullOrWhiteSpace(price.CurrencyFormat))
-                        currenceFormat = price.CurrencyFormat;
+                        currencyFormat = price.CurrencyFormat;
 
                     ws.ActiveCell.Value = price.Price;
                     ws.ActiveCell.Style.NumberFormat.Format = price.CurrencyFormat;
@@ -244,7 +244,7 @@ namespace LorroRio
                 ws.ActiveCell.CellBelow().SetActive();
             }
 
-            return currenceFormat;
+            return currencyFormat;
         }
 
         /// <summary>
