@@ -158,7 +158,7 @@ namespace LorroRio
             req.Method = "POST";
             req.Timeout = 100000;
             req.ContentType = "application/x-www-form-urlencoded";
-            byte[] sentData = Encoding.GetEncoding(65001).GetBytes(Data);
+            byte[] sentData = Encoding.UTF8.GetBytes(Data);
             req.ContentLength = sentData.Length;
             try
             {
