@@ -35,8 +35,7 @@ namespace LorroRio
 
         public static int GetHeaderOrder(string headingName)
         {
-            int order = (from n in DbContext.Context.specification_headings where LocalizedDataRowRepository.GetLocalizedText(n, "heading") == headingName select n.order).First();
-            return order;
+            return (from n in DbContext.Context.specification_headings where LocalizedDataRowRepository.GetLocalizedText(n, "heading") == headingName select n.order).First();
         }
 
         [Obsolete("Remove?")]
