@@ -240,7 +240,7 @@ namespace LorroRio
             CadFacade.WriteMessage("--------------------------");
             CadFacade.WriteMessage(@"Марка               Статус");
             CadFacade.WriteMessage("--------------------------");
-            int n = 0;
+            int failedCount = 0;
 
             foreach (DataRow r in userParts.Select(null, null, DataViewRowState.CurrentRows))
             {
@@ -255,11 +255,11 @@ namespace LorroRio
 
                 if (ans != "OK")
                 {
-                    n++;
+                    failedCount++;
                 }
                 CadFacade.WriteMessage(String.Format("{0}\t\t- {1}", r.Field<string>("id_element"), ans));
             }
-            if (n == 0)
+            if (failedCount == 0)
             {
                 System.Windows.MessageBox.Show("Таблица успешно отправлена.", Res_Strings.Information, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
             }
