@@ -1274,9 +1274,9 @@ namespace LorroRio
         /// </summary>
         /// <param name="isBranch">Фильтр: проводники для выбора или ответвления к проводникам в пролёте.</param>
         /// <returns>ViewModel окна выбора ЭКМ-проводника.</returns>
-        public static ConductorsWindowVeiwModel CreateConductorsWindowVeiwModel(bool isBranch)
+        public static ConductorsWindowViewModel CreateConductorsWindowViewModel(bool isBranch)
         {
-            var item = new ConductorsWindowVeiwModel { Wires = new ObservableCollection<ConductorWindowViewModel>() };
+            var item = new ConductorsWindowViewModel { Wires = new ObservableCollection<ConductorWindowViewModel>() };
 
             // Branch mode keeps only "OHLwire" rows. Both modes require all of the mechanical
             // fields to be non-null, so incomplete conductors never appear in the list.

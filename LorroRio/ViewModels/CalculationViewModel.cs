@@ -530,7 +530,7 @@ namespace LorroRio.ViewModels
         }
         private void EditConductor()
         {
-            ConductorsWindowVeiwModel vm = FactoryDB.CreateConductorsWindowVeiwModel(false);
+            ConductorsWindowViewModel vm = FactoryDB.CreateConductorsWindowViewModel(false);
 
             ConductorsWindow window = new ConductorsWindow(vm);
             window.ShowDialog();
@@ -552,7 +552,7 @@ namespace LorroRio.ViewModels
                 return addConductor ??
                   (addConductor = new RelayCommand(obj =>
                   {
-                      ConductorsWindowVeiwModel vm = FactoryDB.CreateConductorsWindowVeiwModel(false);
+                      ConductorsWindowViewModel vm = FactoryDB.CreateConductorsWindowViewModel(false);
 
                       ConductorsWindow window = new ConductorsWindow(vm);
                       window.ShowDialog();
@@ -613,7 +613,7 @@ namespace LorroRio.ViewModels
         /// </summary>
         private void EditBranch()
         {
-            ConductorsWindowVeiwModel vm = FactoryDB.CreateConductorsWindowVeiwModel(true);
+            ConductorsWindowViewModel vm = FactoryDB.CreateConductorsWindowViewModel(true);
 
             ConductorsWindow window = new ConductorsWindow(vm);
             window.ShowDialog();
@@ -634,7 +634,7 @@ namespace LorroRio.ViewModels
                 return addBranch ??
                   (addBranch = new RelayCommand(obj =>
                   {
-                      ConductorsWindowVeiwModel vm = FactoryDB.CreateConductorsWindowVeiwModel(true);
+                      ConductorsWindowViewModel vm = FactoryDB.CreateConductorsWindowViewModel(true);
 
                       ConductorsWindow window = new ConductorsWindow(vm);
                       window.ShowDialog();

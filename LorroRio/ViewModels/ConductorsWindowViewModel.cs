@@ -5,7 +5,7 @@ using Mech;
 
 namespace LorroRio.ViewModels
 {
-    public class ConductorsWindowVeiwModel : BaseViewModel
+    public class ConductorsWindowViewModel : BaseViewModel
     {        
         /// <summary>
         /// Выбранный проводник
