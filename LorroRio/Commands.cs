@@ -66,7 +66,7 @@ namespace LorroRio
             userdatabase.StructuresCollectionChanged += () =>
             {
                 userdatabase.Save();
-                palette?.UpdateTreeeView();
+                palette?.UpdateTreeView();
             };
         }
 

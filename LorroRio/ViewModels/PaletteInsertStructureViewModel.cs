@@ -8,7 +8,7 @@ namespace LorroRio.ViewModels
 {
     /// <summary>
     /// Root of the palette tree of main and user structure folders. polesOnly is kept so
-    /// UpdateTreeeView rebuilds the tree with the same filter.
+    /// UpdateTreeView rebuilds the tree with the same filter.
     /// </summary>
     public class PaletteInsertStructureViewModel : Item
     {
@@ -75,7 +75,7 @@ namespace LorroRio.ViewModels
                                                                                               var d = obj.ToString();
                                                                                               // Removes the structure from the user database only
                                                                                               // after the user confirms with OK. The tree is not
-                                                                                              // rebuilt here; UpdateTreeeView does that.
+                                                                                              // rebuilt here; UpdateTreeView does that.
                                                                                               if (
                                                                                                  System.Windows.MessageBox.Show(
                                                                                                      string.Format(
@@ -104,7 +104,7 @@ namespace LorroRio.ViewModels
 
         #region Actions
 
-        public void UpdateTreeeView()
+        public void UpdateTreeView()
         {
             Items = FactoryDB.CreateMainAndUserFolders(polesOnly);
         }

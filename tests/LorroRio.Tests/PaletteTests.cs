@@ -60,7 +60,7 @@ public class PaletteTests : IDisposable
         Assert.Contains(start.cad.GetObjects().Values.First().Descendants("Item"), n => (string)n.Attribute("name") == "СВ95-3");
 
         palette.DeleteUserStructure.Execute("Моя К1"); // confirmed
-        palette.UpdateTreeeView();
+        palette.UpdateTreeView();
 
         Assert.Empty(palette.Items[1].Items);
         Assert.Throws<KeyNotFoundException>(() => palette.InsertUserStructure.Execute("Моя К1"));
