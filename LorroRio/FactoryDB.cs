@@ -297,9 +297,9 @@ namespace LorroRio
                 CadFacade.WriteMessage(string.Format("Не удалось определить тип объекта '{0}'. Заменено на '{1} - {2}'", item.Name, tempType.ID, tempType.LocalizedName));
             }
 
-            // First() throws if AvaliableTypes has no entry with the resolved type ID, so that
+            // First() throws if AvailableTypes has no entry with the resolved type ID, so that
             // list must cover every row in types_of_dwgobjects.
-            item.ObjectType = BaseObjectDrawingViewModel.AvaliableTypes.Where(n => n.ID == tempType.ID).First();
+            item.ObjectType = BaseObjectDrawingViewModel.AvailableTypes.Where(n => n.ID == tempType.ID).First();
             item.Number = xData.Attribute("number").Value;
             item.BlockName = xData.Attribute("blockName").Value;
             
@@ -376,7 +376,7 @@ namespace LorroRio
                 CadFacade.WriteMessage("Не удалось определить тип объекта '" + item.Name + "'. Заменено на '" + tempType.ID + " - " + tempType.LocalizedName + "'");
             }
 
-            item.ObjectType = BaseObjectDrawingViewModel.AvaliableTypes.Where(n => n.ID == tempType.ID).First();
+            item.ObjectType = BaseObjectDrawingViewModel.AvailableTypes.Where(n => n.ID == tempType.ID).First();
             item.BlockName = dwg_object_row.Field<string>("id_blockname");
 
             var unionParts = new ObservableCollection<Part>();
@@ -547,14 +547,14 @@ namespace LorroRio
             // falls back to the first available standard trench and is marked non-standard.
             if (DbContext.Context.types_of_trenches.Rows.Contains(trenchName))
             {
-                // First() throws if AvaliableStandardTrenches does not contain a type that is
+                // First() throws if AvailableStandardTrenches does not contain a type that is
                 // present in types_of_trenches.
-                item.SelectedStandardTrench = TrenchDrawingViewModel.AvaliableStandardTrenches.Where(n => n == trenchName).First();
+                item.SelectedStandardTrench = TrenchDrawingViewModel.AvailableStandardTrenches.Where(n => n == trenchName).First();
                 item.IsStandard = true;
             }
             else
             {
-                item.SelectedStandardTrench = TrenchDrawingViewModel.AvaliableStandardTrenches.First();
+                item.SelectedStandardTrench = TrenchDrawingViewModel.AvailableStandardTrenches.First();
                 item.IsStandard = false;
             }
 
@@ -597,7 +597,7 @@ namespace LorroRio
             // Затем IsStandard = true берёт размеры стандартной траншеи из БД; имя восстанавливается последним,
             // так как сеттеры размеров и IsStandard его перезаписывают.
             bool isStandard = Convert.ToBoolean(xData.Element("IsStandard").Value);
-            item.SelectedStandardTrench = isStandard ? xData.Element("Name").Value : TrenchDrawingViewModel.AvaliableStandardTrenches.First();
+            item.SelectedStandardTrench = isStandard ? xData.Element("Name").Value : TrenchDrawingViewModel.AvailableStandardTrenches.First();
             item.Width = Convert.ToDouble(xData.Element("Width").Value, culture);
             item.Depth = Convert.ToDouble(xData.Element("Depth").Value, culture);
             item.SandLlayer = Convert.ToDouble(xData.Element("SandLlayer").Value, culture);

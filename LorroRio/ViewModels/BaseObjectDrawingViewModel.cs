@@ -21,7 +21,7 @@ namespace LorroRio.ViewModels
 		/// <summary>
 		/// Loaded once per process when the type is first used, and shared by every instance.
 		/// </summary>
-		public static ObservableCollection<TypeOfObject> AvaliableTypes { get; } = FactoryDB.CreateAllTypesOfObjects();
+		public static ObservableCollection<TypeOfObject> AvailableTypes { get; } = FactoryDB.CreateAllTypesOfObjects();
 		#endregion
 
 		#region Свойства и поля

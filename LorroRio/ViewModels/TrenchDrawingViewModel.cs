@@ -295,7 +295,7 @@ namespace LorroRio.ViewModels
         /// <summary>
         /// Loaded once per process from the catalogue; later catalogue changes are not seen.
         /// </summary>
-        public static ObservableCollection<string> AvaliableStandardTrenches { get; } =
+        public static ObservableCollection<string> AvailableStandardTrenches { get; } =
            DAL.GetNamesOfStandardTrenches();
 
         public TrenchDrawingViewModel(string resourcesFolder)
