@@ -600,7 +600,7 @@ namespace LorroRio
             item.SelectedStandardTrench = isStandard ? xData.Element("Name").Value : TrenchDrawingViewModel.AvailableStandardTrenches.First();
             item.Width = Convert.ToDouble(xData.Element("Width").Value, culture);
             item.Depth = Convert.ToDouble(xData.Element("Depth").Value, culture);
-            item.SandLlayer = Convert.ToDouble(xData.Element("SandLlayer").Value, culture);
+            item.SandLayer = Convert.ToDouble(xData.Element("SandLlayer").Value, culture);
             item.IsStandard = isStandard;
             item.Name = xData.Element("Name").Value;
 

@@ -24,7 +24,7 @@ namespace LorroRio.ViewModels
 
         private double width;
         private double depth;
-        private double sandLlayer;
+        private double sandLayer;
         private int tiltAngle;
         private bool isStandard;
         private string selectedStandardTrench;
@@ -65,7 +65,7 @@ namespace LorroRio.ViewModels
                 // names come from the catalogue.
                 if (IsStandard == false)
                 {
-                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLlayer);
+                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLayer);
                 }
                 OnPropertyChanged("Width");
                 // The volume properties depend on this value, so bound views are told to refresh
@@ -95,7 +95,7 @@ namespace LorroRio.ViewModels
                 depth = value;
                 if (IsStandard == false)
                 {
-                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLlayer);
+                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLayer);
                 }
                 OnPropertyChanged("Depth");
                 OnPropertyChanged("Digging_100m");
@@ -103,13 +103,13 @@ namespace LorroRio.ViewModels
                 OnPropertyChanged("AmountOfSand_100m");
             }
         }
-        public double SandLlayer
+        public double SandLayer
         {
             get
             {
                 if (IsStandard == false)
                 {
-                    return sandLlayer;
+                    return sandLayer;
                 }
                 else
                 {
@@ -118,12 +118,12 @@ namespace LorroRio.ViewModels
             }
             set
             {
-                sandLlayer = value;
+                sandLayer = value;
                 if (IsStandard == false)
                 {
-                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLlayer);
+                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLayer);
                 }
-                OnPropertyChanged("SandLlayer");
+                OnPropertyChanged("SandLayer");
                 OnPropertyChanged("Digging_100m");
                 OnPropertyChanged("Backfilling_100m");
                 OnPropertyChanged("AmountOfSand_100m");
@@ -156,7 +156,7 @@ namespace LorroRio.ViewModels
         /// The sand bed is the bottom trapezium of the same trench, with the layer thickness as its
         /// height.
         /// </summary>
-        public double AmountOfSand_1m { get { return GetAreaOfaTrapezium(Width, SandLlayer, TiltAngle); } }
+        public double AmountOfSand_1m { get { return GetAreaOfaTrapezium(Width, SandLayer, TiltAngle); } }
 
         public double Digging_100m
         {
@@ -198,7 +198,7 @@ namespace LorroRio.ViewModels
                         Name = selectedStandardTrench;
                         Width = DAL.GetWidthOfTrench(selectedStandardTrench);
                         Depth = DAL.GetDepthOfTrench(selectedStandardTrench);
-                        SandLlayer = SANDLAYER_DEFAULT;
+                        SandLayer = SANDLAYER_DEFAULT;
                     }
                     else
                     {
@@ -212,7 +212,7 @@ namespace LorroRio.ViewModels
                 }
                 else
                 {
-                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLlayer);
+                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLayer);
                 }
 
                 OnPropertyChanged("IsStandard");
@@ -240,7 +240,7 @@ namespace LorroRio.ViewModels
                         Name = selectedStandardTrench;
                         Width = DAL.GetWidthOfTrench(selectedStandardTrench);
                         Depth = DAL.GetDepthOfTrench(selectedStandardTrench);
-                        SandLlayer = SANDLAYER_DEFAULT;
+                        SandLayer = SANDLAYER_DEFAULT;
                     }
                     else
                     {
@@ -250,7 +250,7 @@ namespace LorroRio.ViewModels
                 }
                 else
                 {
-                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLlayer);
+                    Name = string.Format("{0}x{1}x{2}", Width, Depth, SandLayer);
                 }
 
                 OnPropertyChanged("IsStandard");
@@ -278,7 +278,7 @@ namespace LorroRio.ViewModels
                     Name = selectedStandardTrench;
                     Width = DAL.GetWidthOfTrench(selectedStandardTrench);
                     Depth = DAL.GetDepthOfTrench(selectedStandardTrench);
-                    SandLlayer = SANDLAYER_DEFAULT;
+                    SandLayer = SANDLAYER_DEFAULT;
                 }
                 else
                 {
@@ -359,7 +359,7 @@ namespace LorroRio.ViewModels
 
             result.Add(new XElement("Depth", Depth.ToString(new CultureInfo("en-US"))));
 
-            result.Add(new XElement("SandLlayer", SandLlayer.ToString(new CultureInfo("en-US"))));
+            result.Add(new XElement("SandLlayer", SandLayer.ToString(new CultureInfo("en-US"))));
 
             result.Add(new XElement("TiltAngle", TiltAngle.ToString(new CultureInfo("en-US"))));
 

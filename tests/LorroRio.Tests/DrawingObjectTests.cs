@@ -220,7 +220,7 @@ public class DrawingObjectTests : IDisposable
         standard.Parts_1m[0].Quantity = 9; // a restored part still saves its edits
         custom.IsNotStandard = true;
         custom.Width = 1.2;
-        custom.SandLlayer = 0.25;
+        custom.SandLayer = 0.25;
 
         List<BaseObjectDrawingViewModel> back = DrawingObjects(start.cad.GetObjects());
         for (int i = 0; i < read.Count; i++)
