@@ -591,10 +591,10 @@ namespace LorroRio.ViewModels
                         if (dTable.Rows[i].ItemArray[col.Ordinal] is DBNull) continue;
 
                         string val = dataRow.Field<string>(col.ColumnName);
-                        double qwe;
-                        if (MyTryParse(val, out qwe))
+                        double quantity;
+                        if (MyTryParse(val, out quantity))
                         {
-                            sum += qwe;
+                            sum += quantity;
                         }
                     }
                     // Rounding to 7 places first removes floating error before the ceiling to
