@@ -26,14 +26,14 @@ namespace LorroRio.ViewModels
             MBL = Math.Round(mbl / 1000, 1);
             Diameter = diameter * 1000;
 
-            double tMax = Math.Round(tmax / 1000, 1);
+            double tmaxKn = Math.Round(tmax / 1000, 1);
             // Tension as a percentage of MBL. For example, tmax = 9800 with mbl = 24500 gives 40.
-            double temp = Math.Round((tmax / mbl) * 100, 0);
+            double tmaxPercent = Math.Round((tmax / mbl) * 100, 0);
 
-            Tmax = string.Format("{0}\t({1}%)", tMax, temp); ;
+            Tmax = string.Format("{0}\t({1}%)", tmaxKn, tmaxPercent);
 
-            double tmax_Annual = Math.Round(tmax_annual / 1000, 1);
-            double temp_annual = Math.Round((tmax_annual / mbl) * 100, 0);
+            double tmaxAnnualKn = Math.Round(tmax_annual / 1000, 1);
+            double tmaxAnnualPercent = Math.Round((tmax_annual / mbl) * 100, 0);
 
             // These two type ids are treated as 10 kV; every other type is 400 V, which decides
             // whether the conductor can carry branches.
@@ -46,7 +46,7 @@ namespace LorroRio.ViewModels
                 Voltage = 400;
             }
             
-            Tmax_annual = string.Format("{0}\t({1}%)", tmax_Annual, temp_annual); ;
+            Tmax_annual = string.Format("{0}\t({1}%)", tmaxAnnualKn, tmaxAnnualPercent);
         }
     }
 }
