@@ -72,7 +72,7 @@ namespace LorroRio.ViewModels
             {
                 return deleteUserStructure ?? (deleteUserStructure = new RelayCommand(obj =>
                                                                                           {
-                                                                                              var d = obj.ToString();
+                                                                                              var structureName = obj.ToString();
                                                                                               // Removes the structure from the user database only
                                                                                               // after the user confirms with OK. The tree is not
                                                                                               // rebuilt here; UpdateTreeView does that.
@@ -81,13 +81,13 @@ namespace LorroRio.ViewModels
                                                                                                      string.Format(
                                                                                                          "{0} {1}?",
                                                                                                          Res_Strings.
-                                                                                                             delete, d),
+                                                                                                             delete, structureName),
                                                                                                      "Удаление",
                                                                                                      System.Windows.MessageBoxButton.OKCancel,
                                                                                                      System.Windows.MessageBoxImage.Warning) ==
                                                                                                  System.Windows.MessageBoxResult.OK)
                                                                                           FactoryDB.Userdatabase.DeleteStructure
-                                                                                                  (d);
+                                                                                                  (structureName);
                                                                                           }));
             }
         }
