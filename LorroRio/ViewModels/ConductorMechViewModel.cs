@@ -244,8 +244,7 @@ namespace LorroRio.ViewModels
         public object Clone()
         {
             // Shallow copy is enough because every field is a value type or a string.
-            object vm = MemberwiseClone();
-            return vm;
+            return MemberwiseClone();
         }
     }
 }
