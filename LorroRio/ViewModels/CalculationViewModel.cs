@@ -238,8 +238,8 @@ namespace LorroRio.ViewModels
         }
 
         /// <summary>
-        /// Holds the main line conductors. The field keeps its odd name; Clone and Start use it
-        /// directly, so it must stay in step with SavedConductors.
+        /// Holds the main line conductors behind SavedConductors; Clone and Start use the field
+        /// directly.
         /// </summary>
         private System.Collections.ObjectModel.ObservableCollection<ConductorMechViewModel> VM_conductors;
         /// <summary>
@@ -641,8 +641,8 @@ namespace LorroRio.ViewModels
 
                       if (vm.DialogResult == true && vm.SelectedConductor != null)
                       {
-                          // This goes through the two-argument branch constructor, which sets span
-                          // to 25 whatever is passed, so the 25 here only picks that overload.
+                          // The two-argument constructor makes a service branch; 25 is its
+                          // span.
                           VM_branches.Add(new ConductorMechViewModel(vm.SelectedConductor.Name, 25));
                       }
                   }));
