@@ -310,27 +310,27 @@ namespace LorroRio.ViewModels
                 return showSlopesInfo ??
                     (showSlopesInfo = new RelayCommand((obj) =>
                     {
-                        System.Windows.Forms.WebBrowser web1 = new System.Windows.Forms.WebBrowser();
-                        web1.Dock = DockStyle.Fill;
-                        System.Windows.Forms.Form f = new System.Windows.Forms.Form();
-                        f.Text = "Крутизна откосов";
-                        f.StartPosition = FormStartPosition.CenterScreen;
-                        f.MinimizeBox = false;
-                        f.ShowInTaskbar = false;
-                        f.Controls.Add(web1);
-                        web1.DocumentCompleted += WebBrowser1_DocumentCompleted;
+                        System.Windows.Forms.WebBrowser browser = new System.Windows.Forms.WebBrowser();
+                        browser.Dock = DockStyle.Fill;
+                        System.Windows.Forms.Form form = new System.Windows.Forms.Form();
+                        form.Text = "Крутизна откосов";
+                        form.StartPosition = FormStartPosition.CenterScreen;
+                        form.MinimizeBox = false;
+                        form.ShowInTaskbar = false;
+                        form.Controls.Add(browser);
+                        browser.DocumentCompleted += Browser_DocumentCompleted;
 
                         // The slopes page is expected in the resources folder given to the
                         // constructor.
-                        web1.Navigate(System.IO.Path.Combine(resourcesFolder, "slopes.html"));
+                        browser.Navigate(System.IO.Path.Combine(resourcesFolder, "slopes.html"));
 
-                        f.ShowDialog();
-                        f.Dispose();
+                        form.ShowDialog();
+                        form.Dispose();
                     }));
             }
         }
 
-        private void WebBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        private void Browser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             WebBrowser webBrowser = (WebBrowser)sender;
             // Resizes the dialog to fit the loaded page plus a 40-pixel margin.
