@@ -203,7 +203,7 @@ namespace LorroRio.ViewModels
 
         #endregion
 
-        #region [ Priveate Methods ]
+        #region [ Private Methods ]
 
         /// <summary>
         /// Writes the calculation as XML; returns false after showing a message when the file
