@@ -1106,12 +1106,12 @@ namespace LorroRio.ViewModels
             string[] words = opts_RealSpans.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string element in words)
             {
-                double temp;
+                double span;
                 // A decimal point or comma is allowed (the Russian UI types a comma), but no sign or
                 // thousands separator: "-5" is skipped silently instead of failing.
-                if (double.TryParse(element.Trim().Replace(',', '.'), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out temp))
+                if (double.TryParse(element.Trim().Replace(',', '.'), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out span))
                 {
-                    list.Add(temp);
+                    list.Add(span);
                 }
             }
 
